@@ -12,6 +12,7 @@ public static partial class Scenes
             particles.enabled = false;
             intro.AddComponent<activateLevel>().particleRenderer = particles;
         });
+        Engine.RegisterScene("Main", () => { });
         Engine.RegisterScene("level_splash_test", () =>
         {
             var page = Make("LandingPage").AddComponent<LandingPageGUI>();

@@ -13,9 +13,18 @@ public static partial class Scenes
         Engine.Reset();
         Engine.isPlaying = !editor;
         RegisterIntro();
-        Engine.RegisterScene("Main", () => { });
+        RegisterMenus();
+        RegisterPrefabs();
+        RegisterTracks();
+        RegisterRace();
         Engine.LoadLevelNow(scene);
     }
+
+    // Each part of the game registers its scenes and prefabs in a file of its own.
+    static partial void RegisterMenus();
+    static partial void RegisterPrefabs();
+    static partial void RegisterTracks();
+    static partial void RegisterRace();
 
     /// <summary>A new object in the scene being built (or the prefab), with components added in order.</summary>
     static GameObject Make(string name, Transform parent = null, params Type[] components)
