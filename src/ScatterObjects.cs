@@ -18,9 +18,7 @@ public class ScatterObjects : MonoBehaviour {
 	}
 
 	public void scatter() {
-		// Runs Count + 1 times, since the loop bound is inclusive; a Count of 0 still places one
-		// copy.
-		for (int i = 0; i <= Count; i++) {
+		for (int i = 0; i < Count; i++) {
 			int idx = Random.Range(0, toScatterObjects.Count);
 			Vector3 location = new Vector3(Random.Range(-Radius, Radius), Random.Range(-Radius, Radius), Random.Range(-Radius, Radius));
 			float scale = Random.Range(Scale.x, Scale.y);

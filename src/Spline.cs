@@ -587,9 +587,7 @@ public class Spline : MonoBehaviour {
 			{
 				//i*CSn + j
 				Vector3 shift = right*(-CS[j].x*width * Mathf.Cos(ang) + CS[j].y * Mathf.Sin(ang)) + up * (CS[j].x*width * Mathf.Sin(ang) + CS[j].y * Mathf.Cos(ang));
-				// The vertical jitter uses the integer Random.Range, so it is -1 or 0 times
-				// bumpyness.y and never positive.
-				Vector3 jit = (bumpyness.x*Random.Range(-1f,1f)*right + bumpyness.y*Random.Range(-1,1)*up);
+				Vector3 jit = (bumpyness.x*Random.Range(-1f,1f)*right + bumpyness.y*Random.Range(-1f,1f)*up);
 				verts[i*CS.Length + j] = pos +shift+jit;
 
 				if(j > 0 )
@@ -676,7 +674,7 @@ public class Spline : MonoBehaviour {
 		{
 			//i*CSn + j
 			Vector3 shift = right2*(-CS[j].x*width * Mathf.Cos(ang) + CS[j].y * Mathf.Sin(ang)) + up2 * (CS[j].x*width * Mathf.Sin(ang) + CS[j].y * Mathf.Cos(ang));
-			Vector3 jit = (bumpyness.x*Random.Range(-1f,1f)*right2 + bumpyness.y*Random.Range(-1,1)*up2)  ;
+			Vector3 jit = (bumpyness.x*Random.Range(-1f,1f)*right2 + bumpyness.y*Random.Range(-1f,1f)*up2)  ;
 			verts[i*CS.Length + j] = pos +shift+jit;
 			
 			if(j > 0 )
@@ -851,12 +849,7 @@ public class Spline : MonoBehaviour {
 			{
 				cpp = check0.AddComponent<Checkpoint>();
 			}
-			else
-			{
-			// distOnTrack is set only when an existing Checkpoint is reused; a newly added one
-			// keeps its default until the next pass.
 			cpp.distOnTrack = allPathLength[check[1]];
-			}
 			check0.name =("Checkpoint"+numberOfCheckpoints);
 			check0.renderer.material = checkMat;
 			if(showChecks)

@@ -95,6 +95,7 @@ namespace UnityEngine
             Component c = Engine.NewComponent(type);
             c.gameObject = this;
             components.Add(c);
+            Physics.added++;
             return c;
         }
 
