@@ -122,7 +122,8 @@ public class Commands
             instance = go?.GetComponent(type) ?? throw new HostError("no " + type.Name + " on " + words[1]);
         object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
         object result = method.Invoke(instance, values);
-        if (method.ReturnType != typeof(void)) Console.WriteLine(Format(result));
+        if (result is Component made) Show(made.gameObject);
+        else if (method.ReturnType != typeof(void)) Console.WriteLine(Format(result));
     }
 
     static void Show(GameObject go)
@@ -149,6 +150,12 @@ public class Commands
         switch (v)
         {
             case null: return "null";
+            case Texture2D t when t:
+                int set = Enumerable.Range(0, t.width * t.height).Count(i => t.GetPixel(i % t.width, i / t.width) != Color.clear);
+                return t.name + "(" + t.width + "x" + t.height + ", " + set + " pixels set)";
+            case TerrainData d:
+                var h = d.GetHeights(0, 0, d.heightmapWidth, d.heightmapHeight).Cast<float>().ToList();
+                return d.name + "(" + d.heightmapWidth + "x" + d.heightmapHeight + ", heights " + Format(h.Min()) + ".." + Format(h.Max()) + ", " + h.Count(v => v > 0) + " above 0)";
             case UnityEngine.Object o when !(o is Material): return o ? o.name : "null";
             case string s: return "\"" + s + "\"";
             case IFormattable f when !(v is Enum) && !(v is ValueType && v.GetType().Namespace == "UnityEngine"): return f.ToString(null, CultureInfo.InvariantCulture);

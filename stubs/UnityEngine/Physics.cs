@@ -2,6 +2,7 @@
 // MeshColliders of active objects (a mesh only on a triangle's front side, the side Cross(b-a, c-a)
 // points to; a box only from outside), skipping layer 2 (Ignore Raycast). Other colliders (the
 // terrain's) take no rays. The step is in Dynamics.cs.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -25,7 +26,7 @@ namespace UnityEngine
         internal static int added;
         static int gathered = -1;
         static Shape[] shapes = new Shape[0];
-        static readonly ConditionalWeakTable<Mesh, Bvh> trees = new ConditionalWeakTable<Mesh, Bvh>();
+        static readonly ConditionalWeakTable<Mesh, Grid> grids = new ConditionalWeakTable<Mesh, Grid>();
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) =>
             Raycast(new Ray(origin, direction), out hitInfo, float.PositiveInfinity);
@@ -50,7 +51,7 @@ namespace UnityEngine
                 Vector3 o = s.toLocal.MultiplyPoint3x4(ray.origin), d = s.toLocal.MultiplyVector(ray.direction);
                 float t = best;
                 Vector3 n = Vector3.zero;
-                if (c is BoxCollider box ? HitBox(box, o, d, ref t, ref n) : HitMesh(((MeshCollider)c).sharedMesh, o, d, ref t, ref n))
+                if (c is BoxCollider box ? HitBox(box, o, d, ref t, ref n) : s.Grid()?.Hit(o, d, ref t, ref n) == true)
                 {
                     best = t; hit = s; localNormal = n;
                 }
@@ -68,35 +69,45 @@ namespace UnityEngine
 
         static float At(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
 
-        /// <summary>A collider and its world-to-local matrix, computed again only when a transform on its chain changed.</summary>
+        /// <summary>A collider, its world-to-local matrix (computed again only when a transform on its
+        /// chain changed) and, for a mesh, the grid of its current arrays.</summary>
         class Shape
         {
             public Collider collider;
             public Matrix4x4 toLocal;
-            readonly List<float> pose = new List<float>();
-            int k;
-            bool same;
+            readonly List<Vector3> position = new List<Vector3>(), scale = new List<Vector3>();
+            readonly List<Quaternion> rotation = new List<Quaternion>();
+            Grid grid;
 
             public void Update()
             {
-                k = 0;
-                same = true;
-                for (Transform t = collider.transform; t != null; t = t.parent)
+                int k = 0;
+                bool same = true;
+                for (Transform t = collider.transform; t != null; t = t.parent, k++)
                 {
                     Vector3 p = t.localPosition, s = t.localScale;
                     Quaternion q = t.localRotation;
-                    Keep(p.x); Keep(p.y); Keep(p.z); Keep(q.x); Keep(q.y); Keep(q.z); Keep(q.w); Keep(s.x); Keep(s.y); Keep(s.z);
+                    if (k == position.Count) { position.Add(p); rotation.Add(q); scale.Add(s); same = false; continue; }
+                    Vector3 p0 = position[k], s0 = scale[k];
+                    Quaternion q0 = rotation[k];
+                    if (p.x == p0.x && p.y == p0.y && p.z == p0.z && q.x == q0.x && q.y == q0.y && q.z == q0.z && q.w == q0.w
+                        && s.x == s0.x && s.y == s0.y && s.z == s0.z) continue;
+                    position[k] = p; rotation[k] = q; scale[k] = s;
+                    same = false;
                 }
-                if (same && k == pose.Count) return;
-                pose.RemoveRange(k, pose.Count - k);
+                if (same && k == position.Count) return;
+                position.RemoveRange(k, position.Count - k); rotation.RemoveRange(k, rotation.Count - k); scale.RemoveRange(k, scale.Count - k);
                 toLocal = collider.transform.worldToLocalMatrix;
             }
 
-            void Keep(float f)
+            public Grid Grid()
             {
-                if (k < pose.Count) { same &= pose[k] == f; pose[k] = f; }
-                else { same = false; pose.Add(f); }
-                k++;
+                Mesh mesh = ((MeshCollider)collider).sharedMesh;
+                if (mesh == null) return null;
+                if (grid == null || grid.vertices != mesh.vertices || grid.triangles != mesh.triangles)
+                    if (!grids.TryGetValue(mesh, out grid) || grid.vertices != mesh.vertices || grid.triangles != mesh.triangles)
+                        grids.AddOrUpdate(mesh, grid = new Grid(mesh.vertices, mesh.triangles));
+                return grid;
             }
         }
 
@@ -122,93 +133,120 @@ namespace UnityEngine
             return true;
         }
 
-        static bool HitMesh(Mesh mesh, Vector3 o, Vector3 d, ref float best, ref Vector3 normal)
-        {
-            if (mesh == null) return false;
-            if (!trees.TryGetValue(mesh, out Bvh tree) || tree.vertices != mesh.vertices || tree.triangles != mesh.triangles)
-                trees.AddOrUpdate(mesh, tree = new Bvh(mesh.vertices, mesh.triangles));
-            return tree.Hit(0, new[] { o.x, o.y, o.z }, d, new[] { 1 / d.x, 1 / d.y, 1 / d.z }, o, ref best, ref normal);
-        }
-
-        /// <summary>A bounding-volume tree over a mesh's triangles, in the mesh's own space: node n spans
-        /// bounds[6n..6n+5] (min xyz, max xyz); an inner node's children are left[n] and left[n]+1.</summary>
-        class Bvh
+        /// <summary>A mesh's triangles in its own space, sorted into a uniform grid of cells that a ray
+        /// walks through in order (each triangle kept as corner, two edges and the front normal).</summary>
+        class Grid
         {
             public readonly Vector3[] vertices;
             public readonly int[] triangles;
-            readonly int[] order;
-            readonly List<float> bounds = new List<float>();
-            readonly List<int> left = new List<int>(), start = new List<int>(), count = new List<int>();
+            readonly float[] tri;
+            readonly int[][] cells;
+            readonly float[] min = new float[3], size = new float[3];
+            readonly int[] dim = new int[3];
+            readonly float cell;
 
-            public Bvh(Vector3[] vertices, int[] triangles)
+            public Grid(Vector3[] vertices, int[] triangles)
             {
                 this.vertices = vertices; this.triangles = triangles;
-                order = Enumerable.Range(0, triangles.Length / 3).ToArray();
-                Build(New(0, order.Length));
-            }
-
-            Vector3 Corner(int tri, int k) => vertices[triangles[tri * 3 + k]];
-
-            int New(int first, int n)
-            {
-                start.Add(first); count.Add(n); left.Add(-1);
-                var box = new float[] { float.MaxValue, float.MaxValue, float.MaxValue, float.MinValue, float.MinValue, float.MinValue };
-                for (int i = first; i < first + n; i++)
-                    for (int k = 0; k < 3; k++)
-                        for (int a = 0; a < 3; a++)
-                        {
-                            float v = At(Corner(order[i], k), a);
-                            box[a] = Mathf.Min(box[a], v); box[a + 3] = Mathf.Max(box[a + 3], v);
-                        }
-                bounds.AddRange(box);
-                return start.Count - 1;
-            }
-
-            void Build(int node)
-            {
-                int first = start[node], n = count[node];
-                if (n <= 4) return;
-                int b = node * 6, axis = 0;
-                for (int a = 1; a < 3; a++) if (bounds[b + a + 3] - bounds[b + a] > bounds[b + axis + 3] - bounds[b + axis]) axis = a;
-                float[] keys = new float[n];
-                for (int i = 0; i < n; i++) keys[i] = At(Corner(order[first + i], 0) + Corner(order[first + i], 1) + Corner(order[first + i], 2), axis);
-                System.Array.Sort(keys, order, first, n);
-                int l = New(first, n / 2);
-                New(first + n / 2, n - n / 2);
-                left[node] = l;
-                Build(l);
-                Build(l + 1);
-            }
-
-            public bool Hit(int node, float[] o, Vector3 d, float[] inv, Vector3 origin, ref float best, ref Vector3 normal)
-            {
-                float near = 0, far = best;
-                for (int i = 0; i < 3; i++)
+                int count = triangles.Length / 3;
+                tri = new float[count * 12];
+                var lo = new float[count * 3];
+                var hi = new float[count * 3];
+                float[] max = { float.MinValue, float.MinValue, float.MinValue };
+                for (int a = 0; a < 3; a++) min[a] = float.MaxValue;
+                for (int i = 0; i < count; i++)
                 {
-                    float a = (bounds[node * 6 + i] - o[i]) * inv[i], b = (bounds[node * 6 + i + 3] - o[i]) * inv[i];
-                    if (float.IsNaN(a) || float.IsNaN(b)) continue;
-                    near = Mathf.Max(near, Mathf.Min(a, b));
-                    far = Mathf.Min(far, Mathf.Max(a, b));
+                    Vector3 p = vertices[triangles[i * 3]], e1 = vertices[triangles[i * 3 + 1]] - p, e2 = vertices[triangles[i * 3 + 2]] - p;
+                    Vector3 n = Vector3.Cross(e1, e2);
+                    for (int a = 0; a < 3; a++)
+                    {
+                        float v0 = At(p, a), v1 = v0 + At(e1, a), v2 = v0 + At(e2, a);
+                        tri[i * 12 + a] = v0; tri[i * 12 + 3 + a] = At(e1, a); tri[i * 12 + 6 + a] = At(e2, a); tri[i * 12 + 9 + a] = At(n, a);
+                        lo[i * 3 + a] = Mathf.Min(v0, Mathf.Min(v1, v2)); hi[i * 3 + a] = Mathf.Max(v0, Mathf.Max(v1, v2));
+                        min[a] = Mathf.Min(min[a], lo[i * 3 + a]); max[a] = Mathf.Max(max[a], hi[i * 3 + a]);
+                    }
+                }
+                if (count == 0) { cells = new int[0][]; return; }
+                float largest = 0;
+                for (int a = 0; a < 3; a++) largest = Mathf.Max(largest, max[a] - min[a]);
+                float pad = largest * 1e-3f + 1e-4f, volume = 1;
+                for (int a = 0; a < 3; a++) { min[a] -= pad; size[a] = max[a] + pad - min[a]; volume *= size[a]; }
+                // about two triangles a cell
+                cell = Mathf.Max(Mathf.Pow(volume / (2f * count), 1f / 3f), largest / 64);
+                for (int a = 0; a < 3; a++) dim[a] = Mathf.Max(1, (int)System.Math.Ceiling(size[a] / cell));
+                var lists = new List<int>[dim[0] * dim[1] * dim[2]];
+                for (int i = 0; i < count; i++)
+                {
+                    int[] c0 = new int[3], c1 = new int[3];
+                    for (int a = 0; a < 3; a++) { c0[a] = Cell(lo[i * 3 + a], a); c1[a] = Cell(hi[i * 3 + a], a); }
+                    for (int x = c0[0]; x <= c1[0]; x++)
+                        for (int y = c0[1]; y <= c1[1]; y++)
+                            for (int z = c0[2]; z <= c1[2]; z++)
+                                (lists[(z * dim[1] + y) * dim[0] + x] ??= new List<int>()).Add(i);
+                }
+                cells = lists.Select(l => l?.ToArray()).ToArray();
+            }
+
+            int Cell(float v, int a) => Mathf.Clamp((int)((v - min[a]) / cell), 0, dim[a] - 1);
+
+            public bool Hit(Vector3 origin, Vector3 dir, ref float best, ref Vector3 normal)
+            {
+                if (cells.Length == 0) return false;
+                float ox = origin.x, oy = origin.y, oz = origin.z, dx = dir.x, dy = dir.y, dz = dir.z;
+                Span<float> o = stackalloc float[] { ox, oy, oz }, d = stackalloc float[] { dx, dy, dz };
+                // enter the grid's box
+                float near = 0, far = best;
+                for (int a = 0; a < 3; a++)
+                {
+                    if (d[a] == 0) { if (o[a] < min[a] || o[a] > min[a] + size[a]) return false; continue; }
+                    float t0 = (min[a] - o[a]) / d[a], t1 = (min[a] + size[a] - o[a]) / d[a];
+                    near = Mathf.Max(near, Mathf.Min(t0, t1));
+                    far = Mathf.Min(far, Mathf.Max(t0, t1));
                 }
                 if (near > far) return false;
-                if (left[node] >= 0)
-                    return Hit(left[node], o, d, inv, origin, ref best, ref normal) | Hit(left[node] + 1, o, d, inv, origin, ref best, ref normal);
-                bool found = false;
-                for (int i = start[node]; i < start[node] + count[node]; i++)
+                // walk the cells along the ray (Amanatides and Woo)
+                Span<int> c = stackalloc int[3], step = stackalloc int[3];
+                Span<float> next = stackalloc float[3], delta = stackalloc float[3];
+                for (int a = 0; a < 3; a++)
                 {
-                    // Moller-Trumbore; det > 0 only when the ray meets the front side
-                    Vector3 p0 = Corner(order[i], 0), e1 = Corner(order[i], 1) - p0, e2 = Corner(order[i], 2) - p0;
-                    Vector3 p = Vector3.Cross(d, e2);
-                    float det = Vector3.Dot(e1, p);
-                    if (det <= 1e-12f) continue;
-                    Vector3 s = origin - p0, q = Vector3.Cross(s, e1);
-                    float u = Vector3.Dot(s, p) / det, v = Vector3.Dot(d, q) / det, t = Vector3.Dot(e2, q) / det;
-                    if (u < 0 || v < 0 || u + v > 1 || t < 0 || t > best) continue;
-                    best = t;
-                    normal = Vector3.Cross(e1, e2);
-                    found = true;
+                    c[a] = Cell(o[a] + d[a] * near, a);
+                    step[a] = d[a] > 0 ? 1 : -1;
+                    delta[a] = d[a] == 0 ? float.PositiveInfinity : cell / Mathf.Abs(d[a]);
+                    next[a] = d[a] == 0 ? float.PositiveInfinity : (min[a] + (c[a] + (d[a] > 0 ? 1 : 0)) * cell - o[a]) / d[a];
                 }
-                return found;
+                bool found = false;
+                float[] tri = this.tri;
+                while (true)
+                {
+                    int[] list = cells[(c[2] * dim[1] + c[1]) * dim[0] + c[0]];
+                    if (list != null)
+                        foreach (int i in list)
+                        {
+                            // Moller-Trumbore, front side only: the ray runs against the normal
+                            int k = i * 12;
+                            if (dx * tri[k + 9] + dy * tri[k + 10] + dz * tri[k + 11] >= 0) continue;
+                            float e1x = tri[k + 3], e1y = tri[k + 4], e1z = tri[k + 5], e2x = tri[k + 6], e2y = tri[k + 7], e2z = tri[k + 8];
+                            float px = dy * e2z - dz * e2y, py = dz * e2x - dx * e2z, pz = dx * e2y - dy * e2x;
+                            float det = e1x * px + e1y * py + e1z * pz;
+                            float sx = ox - tri[k], sy = oy - tri[k + 1], sz = oz - tri[k + 2];
+                            float u = (sx * px + sy * py + sz * pz) / det;
+                            if (u < 0 || u > 1) continue;
+                            float qx = sy * e1z - sz * e1y, qy = sz * e1x - sx * e1z, qz = sx * e1y - sy * e1x;
+                            float v = (dx * qx + dy * qy + dz * qz) / det;
+                            if (v < 0 || u + v > 1) continue;
+                            float t = (e2x * qx + e2y * qy + e2z * qz) / det;
+                            if (t < 0 || t > best) continue;
+                            best = t;
+                            normal = new Vector3(tri[k + 9], tri[k + 10], tri[k + 11]);
+                            found = true;
+                        }
+                    int axis = next[0] < next[1] ? (next[0] < next[2] ? 0 : 2) : (next[1] < next[2] ? 1 : 2);
+                    // a hit inside this cell is the nearest; past the box or the best hit, stop
+                    if (next[axis] > Mathf.Min(far, best)) return found;
+                    c[axis] += step[axis];
+                    if (c[axis] < 0 || c[axis] >= dim[axis]) return found;
+                    next[axis] += delta[axis];
+                }
             }
         }
     }
