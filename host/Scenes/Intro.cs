@@ -11,8 +11,9 @@ public static partial class Scenes
             var particles = intro.AddComponent<ParticleRenderer>();
             particles.enabled = false;
             intro.AddComponent<activateLevel>().particleRenderer = particles;
+            Portal();
+            Music();
         });
-        Engine.RegisterScene("Main", () => { });
         Engine.RegisterScene("level_splash_test", () =>
         {
             var page = Make("LandingPage").AddComponent<LandingPageGUI>();
