@@ -115,7 +115,7 @@ public static partial class Scenes
     /// <summary>The portal's bridge, named as the page's callback and the profile look for it.</summary>
     static void Portal() => Make("KongregateAPI").AddComponent<KongregateAPI>();
 
-    /// <summary>The music player: menu music and the ship's hum, playing from the start.</summary>
+    /// <summary>The music player: menu music and the ship's hum, both set to play on awake.</summary>
     static void Music()
     {
         var music = Make("BGSound");
