@@ -36,16 +36,19 @@ public class Relay
     readonly TcpListener listener;
     readonly List<Client> clients = new List<Client>();
     readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
+    readonly TextWriter log;
 
     public static void Main()
     {
-        var relay = new Relay(IPEndPoint.Parse(Environment.GetEnvironmentVariable("PHOTON_SERVER") ?? "127.0.0.1:5055"));
+        var relay = new Relay(IPEndPoint.Parse(Environment.GetEnvironmentVariable("PHOTON_SERVER") ?? "127.0.0.1:5055"), Console.Out);
         Console.WriteLine("Photon relay listening on " + relay.Address);
         Thread.Sleep(Timeout.Infinite);
     }
 
-    public Relay(IPEndPoint at)
+    /// <summary>Starts listening; who enters and leaves which room goes to log, where one is given.</summary>
+    public Relay(IPEndPoint at, TextWriter log = null)
     {
+        this.log = log ?? TextWriter.Null;
         listener = new TcpListener(at);
         listener.Start();
         new Thread(Accept) { IsBackground = true }.Start();
@@ -115,6 +118,7 @@ public class Relay
             r.players.Add(c);
             Send(c, new JsonObject { ["op"] = "joined", ["room"] = r.name, ["open"] = r.open, ["id"] = c.id, ["players"] = new JsonArray(r.players.Select(p => p.info.DeepClone()).ToArray()) });
             foreach (var inst in r.instantiated) Send(c, inst);
+            log.WriteLine("room " + r.name + ": " + (string)m["name"] + " in as player " + c.id);
             LobbyChanged();
             return;
         }
@@ -144,6 +148,7 @@ public class Relay
         Room r = c.room;
         if (r == null) return;
         r.players.Remove(c);
+        log.WriteLine("room " + r.name + ": player " + c.id + " left");
         r.instantiated.RemoveAll(i => (int)i["from"] == c.id);
         if (r.players.Count == 0) rooms.Remove(r.name);
         foreach (var p in r.players) Send(p, new JsonObject { ["op"] = "left", ["from"] = c.id });
