@@ -66,7 +66,7 @@ public static partial class Scenes
         net.EquipmentNames = EquipmentNames;
         net.EquipmentDescriptions = EquipmentDescriptions;
         net.EquipmentPrices = Enumerable.Range(0, 6).Select(i => 400 * i).ToArray();
-        code.AddComponent<PhotonView>();
+        code.AddComponent<PhotonView>().viewID = new PhotonViewID(1, null);
 
         var menuObject = Make("MainMenu");
         var menu = menuObject.AddComponent<MainMenuGUI>();
