@@ -100,8 +100,9 @@ public static partial class Scenes
         camera.transform.position = Loop[5] + new Vector3(0, 10, -20);
 
         var rotor = Make("Rotor").AddComponent<RotateIt>();
-        rotor.transform.position = new Vector3(300, 40, 300);
         rotor.rotor = Make("RotorBlades", rotor.transform, typeof(MeshFilter), typeof(MeshRenderer));
+        rotor.rotor.GetComponent<MeshFilter>().sharedMesh = Mesh.Box("RotorBlades", 30, 1, 3);
+        rotor.transform.position = new Vector3(300, 40, 300);
         rotor.speed = 2;
 
         var energy = Make("EnergyLine", null, typeof(LineRenderer)).AddComponent<EnergyTrailAnim>();
@@ -113,8 +114,8 @@ public static partial class Scenes
 
         ScatterObjects scatter = ScatterObjects.Create();
         scatter.toScatterObjects.Add((GameObject)Engine.LoadAsset("TrackRock"));
-        scatter.Center = new Vector3(300, 70, 300);
-        scatter.Radius = 50;
+        scatter.Center = new Vector3(300, 100, 300);
+        scatter.Radius = 40;
         scatter.Count = 12;
         scatter.Scale = new Vector2(2, 6);
         scatter.Deviation = 1;
