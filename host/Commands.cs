@@ -131,6 +131,9 @@ public class Commands
         Transform t = go.transform;
         Console.WriteLine(go.name + (go.active ? "" : " (inactive)") + " tag=" + go.tag + " position=" + t.position + " rotation=" + t.rotation
             + (t.parent != null ? " parent=" + t.parent.name : "") + (t.childCount > 0 ? " children=" + Format(t.Cast<Transform>().Select(c => c.name).ToArray()) : ""));
+        // what a glance in the scene view tells of a body: how high it floats over what is below it
+        if (go.GetComponent<Rigidbody>() != null && Physics.Raycast(new Ray(t.position, -t.up), out RaycastHit ground, 100))
+            Console.WriteLine("  height " + Format(ground.distance) + " above " + ground.collider.name);
         foreach (var c in go.GetComponents<Component>().Skip(1))
         {
             PropertyInfo enabled = c.GetType().GetProperty("enabled");

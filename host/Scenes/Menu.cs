@@ -50,7 +50,7 @@ public static partial class Scenes
         net._interfaceSkin = skin;
         net.ModellPos = modellPos;
         net.GameGUI = (GameObject)Resources.Load("IngameGUI");
-        net.startWaitTime = 20;
+        net.startWaitTime = 10;
         net.Vehicles = Numbered("SF{0:D2}", 6);
         net.VehicleNames = Numbered("Racer {0}", 6);
         net.VehiclePrices = Enumerable.Range(0, 6).Select(i => 1000 * i).ToArray();

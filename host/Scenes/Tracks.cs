@@ -80,7 +80,7 @@ public static partial class Scenes
         else spline.miniMap = miniMap;
 
         var race = spline.gameObject.AddComponent<RaceController>();
-        race.laps = 3;
+        race.laps = 1;
         race.gravity = new Vector3(0, -20, 0);
 
         for (int n = 0; GameObject.Find("Checkpoint" + n) is GameObject check; n++)
