@@ -30,7 +30,7 @@ public class MineTimer : MonoBehaviour {
 						// Damage falls off linearly, from 100 at the center to 40 at distance 60.
 						// The cast truncates, so 99.5 gives 1. Craft at 100 or farther are not
 						// hit.
-						pvOther.RPC ("GotHit", pvOther.owner , new object[]{100 - (int) distance});
+						pvOther.RPC ("GotHit", pvOther.owner , new object[]{100 - (int) distance, pv.owner});
 					}
 				}
 				PhotonNetwork.Instantiate("MineExplosion", mySelf.transform.position, mySelf.transform.rotation,1);
