@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -245,9 +246,12 @@ public static class PhotonNetwork
         Send(m);
     }
 
+    /// <summary>Runs the [RPC] method of that name on the view's object (VehicleController's own GotHit is no RPC).</summary>
     static void Invoke(PhotonView view, string method, object[] args)
     {
-        foreach (var mb in view.GetComponents<MonoBehaviour>()) Engine.Call(mb, method, args);
+        foreach (var mb in view.GetComponents<MonoBehaviour>())
+            if (mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.IsDefined(typeof(UnityEngine.RPC), true) == true)
+                Engine.Call(mb, method, args);
     }
 
     public static void SetSendingEnabled(int group, bool enabled)
