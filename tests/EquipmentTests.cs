@@ -93,8 +93,9 @@ public partial class EquipmentTests : IDisposable
 
     static GameObject View(int id) => Engine.Objects.FirstOrDefault(g => g.GetComponent<PhotonView>()?.viewID?.ID == id);
 
-    /// <summary>What Bob instantiates (view id), as the game shows it: PREFAB(Clone)Remote.</summary>
-    GameObject Bobs(string prefab, int view, Vector3 at)
+    /// <summary>What Bob instantiates (view id), as the game shows it: PREFAB(Clone)Remote. Crafts wait
+    /// aside until a case puts them in place (the relay takes its time).</summary>
+    GameObject Bobs(string prefab, int view, Vector3 at = default)
     {
         bob.Send("{'op':'inst','prefab':'" + prefab + "','pos':{'v':[" + F(at.x) + "," + F(at.y) + "," + F(at.z)
             + "]},'rot':{'q':[0,0,0,1]},'group':1,'views':[" + view + "]}");
@@ -112,7 +113,7 @@ public partial class EquipmentTests : IDisposable
         run.Exec("key E", "frames 10");
         Assert.Equal("SuperBoostSound", Played());
         Assert.True(vc.rigidbody.velocity.magnitude > speed + 30);
-        // (at 30000 on a mass of 100 it leaves the road at the first bend and is put back, locked a while)
+        // (30000 on a mass of 100 throws it off the road at the first bend; it is put back and locked a while)
         run.Exec("frames 138");
         Assert.True(vc.engines.BoosterOn);
         Until(() => vc.rigidbody.constraints == RigidbodyConstraints.None);
@@ -158,6 +159,7 @@ public partial class EquipmentTests : IDisposable
     public void J20_BarrelBombMovesWithTheCraftExplodesWithDamageFallingToZeroAtRangeAndGoes()
     {
         Race(3, withBob: true);
+        var crafts = new[] { 2001, 2002, 2003 }.Select(view => Bobs("SF02", view)).ToArray();
         run.Exec("key UpArrow 100", "key UpArrow+E");
         var bomb = Run.Find("BarrelBomb(Clone)");
         Assert.Equal("DropSound", Played());
@@ -172,8 +174,8 @@ public partial class EquipmentTests : IDisposable
         // Range 30, Damage 80: half the range takes 40, just inside it 0, beyond it nothing
         bomb.rigidbody.velocity = Vector3.zero;
         Vector3 at = bomb.transform.position;
-        foreach (var (view, distance) in new[] { (2001, 15f), (2002, 29.9f), (2003, 31f) })
-            Bobs("SF02", view, at + Vector3.left * distance).transform.position = at + Vector3.left * distance;
+        foreach (var (craft, distance) in crafts.Zip(new[] { 15f, 29.9f, 31f }))
+            craft.transform.position = at + Vector3.left * distance;
         Until(() => Run.Find("BarrelExplosion(Clone)") != null);
         Assert.Null(Run.Find("BarrelBomb(Clone)"));
         int blast = Run.Find("BarrelExplosion(Clone)").GetComponent<PhotonView>().viewID.ID;
@@ -192,6 +194,8 @@ public partial class EquipmentTests : IDisposable
     public void J20_TrapMinesHarmlessBeforeActivationThenExplodeOnEntryOrByTimer()
     {
         Race(4, withBob: true);
+        var craft = Bobs("SF02", 2001);
+        var far = Bobs("SF02", 2002);
         run.Exec("key E");
         var mines = Engine.Objects.Where(g => g.name == "TrapMine(Clone)").ToList();
         Assert.Equal(3, mines.Count);
@@ -200,7 +204,6 @@ public partial class EquipmentTests : IDisposable
         Assert.Equal(2, Vector3.Distance(right, mines[1].transform.position), 2);
 
         // Bob's craft drives into the right mine from the side: before its activation time (1 s) nothing happens
-        var craft = Bobs("SF02", 2001, right + side * 3);
         void Cross()
         {
             (craft.transform.position, craft.transform.rotation) = (right + side * 1.5f, vc.transform.rotation);
@@ -221,7 +224,6 @@ public partial class EquipmentTests : IDisposable
         // the two left alone explode by MineTimer (10 s) and hit craft within 100 by 100 - distance
         bob.read.Clear();
         craft.transform.position = right + Vector3.left * 60;
-        var far = Bobs("SF02", 2002, right + Vector3.left * 120);
         far.transform.position = right + Vector3.left * 120;
         int[] expect = mines.Skip(1).Select(m => 100 - (int)(m.transform.position - craft.transform.position).magnitude).ToArray();
         Until(() => Run.Find("MineExplosion(Clone)") != null);
@@ -240,16 +242,16 @@ public partial class EquipmentTests : IDisposable
         var mine = Bobs("TrapMine", 2001, at);
         Assert.Equal("TrapMine(Clone)Remote", mine.name);
         Assert.False(mine.GetComponent<TrapMineBehavior>().enabled);
-        Vector3 v = new Vector3(0, 0, 5);
         bob.Send("{'op':'ser','view':2001,'values':[{'v':[" + F(at.x) + "," + F(at.y) + "," + F(at.z + 4) + "]},{'v':[0,0,5]},{'q':[0,0,0,1]},{'v':[0,0,0]}]}");
         Until(() => mine.transform.position.z > at.z + 3);
-        Assert.Equal(v, mine.rigidbody.velocity, (a, b) => Vector3.Distance(a, b) < 0.2f);
+        Assert.InRange(mine.rigidbody.velocity.z, 4.8f, 5);
     }
 
     [Fact]
     public void J20_SlowDownBarrierGrowsSlowsOnlyTheLocalCraftAndGoes()
     {
         Race(5, withBob: true);
+        var craft = Bobs("SF02", 2001);
         run.Exec("key E");
         Assert.Equal("DropSound", Played());
         bob.Next("inst", m => (string)m["prefab"] == "SlowDownBarrier");
@@ -259,9 +261,7 @@ public partial class EquipmentTests : IDisposable
         Assert.InRange(field.localScale.x, 8, 12);
 
         // Bob's craft (a remote copy here) drives through it: not slowed
-        Vector3 start = field.position - field.forward * 3 + field.right * 8;
-        var craft = Bobs("SF02", 2001, start);
-        (craft.transform.position, craft.transform.rotation) = (start, field.rotation);
+        (craft.transform.position, craft.transform.rotation) = (field.position - field.forward * 3 + field.right * 8, field.rotation);
         craft.rigidbody.velocity = field.forward * 50;
         run.Exec("frames 6");
         craft.rigidbody.velocity = Vector3.zero;
