@@ -24,7 +24,7 @@ public class PhotonTests : IDisposable
     }
 
     /// <summary>The other player's client: lines of JSON to and from the relay.</summary>
-    class Peer
+    internal class Peer
     {
         readonly StreamReader reader;
         readonly StreamWriter writer;

@@ -65,10 +65,10 @@ public static partial class Scenes
         vc.BoosterSound = net.boosterSound;
         vc.guiSkin = Skin("InterfaceSkin", 67);
         vc.DirHintModell = (GameObject)Resources.Load("DirectionHint");
-        (vc.standardPropulsion, vc.standardRadialforce, vc.standardGeneratorRate, vc.standardTargetValue) = (2500, 10, 10, 1);
+        (vc.standardPropulsion, vc.standardRadialforce, vc.standardGeneratorRate, vc.standardTargetValue) = (2500, 8, 10, 1);
         (vc.standardMaxEnergyWeapon, vc.standardMaxEnergyBooster, vc.standardMaxEnergyShield, vc.MaxHullPoints) = (100, 100, 100, 100);
         (vc.BoosterUpEnergy, vc.BoosterDownEnergy, vc.ShieldUpEnergy, vc.ShieldDownEnergy) = (30, 5, 20, 5);
-        (vc.BoosterEnergy, vc.BoosterPropulsion, vc.BoosterDrainRate, vc.MaxTargetLock) = (100, 7000, 25, 3);
+        (vc.BoosterEnergy, vc.BoosterPropulsion, vc.BoosterDrainRate, vc.MaxTargetLock) = (100, 10000, 25, 3);
         vc.EnergyDistibution = new[] { new Vector3(0.34f, 0.33f, 0.33f), new Vector3(0.2f, 0.2f, 0.6f), new Vector3(0.6f, 0.2f, 0.2f), new Vector3(0.2f, 0.6f, 0.2f) };
         vc.Setpoint = new[] { 2f, 3f, 4f };
         vc.drag = new[] { 0.6f, 0.5f, 0.4f };
