@@ -1,5 +1,5 @@
 // The racers SF01–SF06, their guns GUN01–GUN06 and the paints SF01TEX–SF09TEX, as the hangar's
-// preview and Guns.Mount load them from Resources.
+// preview, Guns.Mount and the race's spawn load them from Resources.
 using System.Linq;
 using UnityEngine;
 
