@@ -32,10 +32,15 @@ public class RaceTests : IDisposable
         return run;
     }
 
-    static int Until(Run run, Func<bool> done, int max = 2000)
+    /// <summary>Runs frames until done; over the network each frame leaves the relay a moment.</summary>
+    static int Until(Run run, Func<bool> done, int max = 2000, bool network = false)
     {
         int n = 0;
-        for (; n < max && !done(); n++) run.Exec("frames 1");
+        for (; n < max && !done(); n++)
+        {
+            run.Exec("frames 1");
+            if (network) System.Threading.Thread.Sleep(2);
+        }
         Assert.True(done());
         return n;
     }
@@ -88,6 +93,7 @@ public class RaceTests : IDisposable
         var bob = new PhotonTests.Peer(relay.Address);
         bob.Send("{'op':'join','room':'" + PhotonNetwork.room.name + "','name':'Bob','props':{'READY':false}}");
         bob.Next("joined");
+        Until(run, () => PhotonNetwork.room.playerCount == 2, 300, true);
         run.Exec("frames 20");
         Assert.Equal("P01_01", (string)bob.Next("rpc", m => (string)m["method"] == "start")["args"][0]);
         Assert.InRange((int)bob.Next("props", m => (int?)m["props"]["COUNTDOWN"] > 0)["props"]["COUNTDOWN"], 5, 10);
@@ -96,7 +102,7 @@ public class RaceTests : IDisposable
         Assert.False(PhotonNetwork.room.open);
         Assert.Null(Run.Find("SF01(Clone)"));
         bob.Send("{'op':'props','props':{'READY':true}}");
-        Until(run, () => Run.Find("SF01(Clone)") != null, 20);
+        Until(run, () => Run.Find("SF01(Clone)") != null, 300, true);
         bob.Next("rpc", m => (string)m["method"] == "startRace");
         Assert.Equal("SF01", (string)bob.Next("inst")["prefab"]);
     }
