@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -245,9 +246,12 @@ public static class PhotonNetwork
         Send(m);
     }
 
+    /// <summary>Runs the method on the view's scripts that mark it [RPC] (not VehicleController's plain GotHit beside NetworkVehicle's).</summary>
     static void Invoke(PhotonView view, string method, object[] args)
     {
-        foreach (var mb in view.GetComponents<MonoBehaviour>()) Engine.Call(mb, method, args);
+        foreach (var mb in view.GetComponents<MonoBehaviour>())
+            if (mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Any(m => m.Name == method && m.IsDefined(typeof(UnityEngine.RPC), true)))
+                Engine.Call(mb, method, args);
     }
 
     public static void SetSendingEnabled(int group, bool enabled)
