@@ -65,6 +65,7 @@ public static partial class Scenes
         vc.BoosterSound = net.boosterSound;
         vc.guiSkin = Skin("InterfaceSkin", 67);
         vc.DirHintModell = (GameObject)Resources.Load("DirectionHint");
+        Sights(vc);
         (vc.standardPropulsion, vc.standardRadialforce, vc.standardGeneratorRate, vc.standardTargetValue) = (2500, 10, 10, 1);
         (vc.standardMaxEnergyWeapon, vc.standardMaxEnergyBooster, vc.standardMaxEnergyShield, vc.MaxHullPoints) = (100, 100, 100, 100);
         (vc.BoosterUpEnergy, vc.BoosterDownEnergy, vc.ShieldUpEnergy, vc.ShieldDownEnergy) = (30, 5, 20, 5);
@@ -113,7 +114,7 @@ public static partial class Scenes
         var stats = gun.AddComponent<GunStats>();
         stats.Damage = 5 * weapon;
         stats.FireRate = 0.1f + 0.05f * weapon;
-        stats.Drain = 2 + weapon;
+        stats.Drain = 2 * weapon; // a tank of 100 does 250 damage: past a full shield and hull (201)
         stats.Speed = 300;
         Place("Projectile", gun.transform, new Vector3(0, 0, 1));
         Make("GM" + n, gun.transform, typeof(MeshRenderer));

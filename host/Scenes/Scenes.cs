@@ -17,6 +17,7 @@ public static partial class Scenes
         RegisterPrefabs();
         RegisterTracks();
         RegisterRace();
+        RegisterWeapons();
         Engine.LoadLevelNow(scene);
     }
 
@@ -25,6 +26,7 @@ public static partial class Scenes
     static partial void RegisterPrefabs();
     static partial void RegisterTracks();
     static partial void RegisterRace();
+    static partial void RegisterWeapons();
 
     /// <summary>A new object in the scene being built (or the prefab), with components added in order.</summary>
     static GameObject Make(string name, Transform parent = null, params Type[] components)
