@@ -18,6 +18,7 @@ public static partial class Scenes
         RegisterTracks();
         RegisterRace();
         RegisterEquipment();
+        RegisterWeapons();
         Engine.LoadLevelNow(scene);
     }
 
@@ -27,6 +28,7 @@ public static partial class Scenes
     static partial void RegisterTracks();
     static partial void RegisterRace();
     static partial void RegisterEquipment();
+    static partial void RegisterWeapons();
 
     /// <summary>A new object in the scene being built (or the prefab), with components added in order.</summary>
     static GameObject Make(string name, Transform parent = null, params Type[] components)
