@@ -203,12 +203,11 @@ public class GunTests : IDisposable
         Assert.Equal((0f, 80), (vc.ShieldEnergy, vc.HullPoints));
         Vector3 down = mine.transform.position;
         HitA(200);
+        Until(() => vc.DeathAnimOn);
+        Assert.Equal((0, 100, (float)vc.MaxShieldPoints), (vc.Kills, vc.HullPoints, vc.ShieldEnergy));
         JsonObject killed = Heard("rpc", m => (string)m["method"] == "KilledIt");
         Assert.Equal((2001, 2), ((int)killed["view"], (int)killed["to"]));
-        Assert.Equal((0, 100, (float)vc.MaxShieldPoints), (vc.Kills, vc.HullPoints, vc.ShieldEnergy));
-        Assert.True(vc.DeathAnimOn);
-        run.Exec("frames 101");
-        Assert.False(vc.DeathAnimOn);
+        Until(() => !vc.DeathAnimOn);
         Assert.True(mine.GetComponent<NetworkVehicle>().Invunerable);
         Assert.NotEqual(down, mine.transform.position);
     }
