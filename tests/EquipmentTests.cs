@@ -7,7 +7,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -28,37 +27,8 @@ public partial class EquipmentTests : IDisposable
         Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
     }
 
-    class Peer
-    {
-        readonly StreamReader reader;
-        readonly StreamWriter writer;
-        public readonly List<JsonObject> read = new List<JsonObject>();
-
-        public Peer(IPEndPoint at)
-        {
-            var tcp = new TcpClient();
-            tcp.Connect(at);
-            tcp.ReceiveTimeout = 3000;
-            reader = new StreamReader(tcp.GetStream());
-            writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true };
-        }
-
-        public void Send(string json) => writer.WriteLine(json.Replace('\'', '"'));
-
-        /// <summary>The next message of that kind; every message read is kept in read.</summary>
-        public JsonObject Next(string op, Func<JsonObject, bool> where = null)
-        {
-            while (true)
-            {
-                var m = JsonNode.Parse(reader.ReadLine()).AsObject();
-                read.Add(m);
-                if ((string)m["op"] == op && (where == null || where(m))) return m;
-            }
-        }
-
-        public Dictionary<int, int> Hits() => read.Where(m => (string)m["op"] == "rpc" && (string)m["method"] == "GotHit")
-            .ToDictionary(m => (int)m["view"], m => (int)m["args"][0]);
-    }
+    Dictionary<int, int> Hits() => bob.read.Where(m => (string)m["op"] == "rpc" && (string)m["method"] == "GotHit")
+        .ToDictionary(m => (int)m["view"], m => (int)m["args"][0]);
 
     void Until(Func<bool> done)
     {
@@ -180,7 +150,7 @@ public partial class EquipmentTests : IDisposable
         Assert.Null(Run.Find("BarrelBomb(Clone)"));
         int blast = Run.Find("BarrelExplosion(Clone)").GetComponent<PhotonView>().viewID.ID;
         bob.Next("inst", m => (string)m["prefab"] == "BarrelExplosion");
-        Assert.Equal(new Dictionary<int, int> { [2001] = 40, [2002] = 0 }, bob.Hits());
+        Assert.Equal(new Dictionary<int, int> { [2001] = 40, [2002] = 0 }, Hits());
 
         // the explosion goes after its delay (2 s), for Bob too
         run.Exec("frames 99");
@@ -218,7 +188,7 @@ public partial class EquipmentTests : IDisposable
         Assert.NotNull(Run.Find("TrapMineExplosion(Clone)"));
         bob.Next("inst", m => (string)m["prefab"] == "TrapMineExplosion");
         // it went off where the craft entered, 0.5 in: damage 50 * (1 - 0.5 / 20)
-        Assert.Equal(48, bob.Hits()[2001]);
+        Assert.Equal(48, Hits()[2001]);
         Assert.True(vc.ShieldEnergy < vc.MaxShieldPoints);
 
         // the two left alone explode by MineTimer (10 s) and hit craft within 100 by 100 - distance

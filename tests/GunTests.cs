@@ -1,14 +1,10 @@
 // Two players in a Demolition race (J18, J19): player A runs here; player B is a raw client of the
 // relay that sends what B's host would (its craft, its stream, its RPCs) and reads what A sends.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -27,33 +23,6 @@ public class GunTests : IDisposable
         PhotonNetwork.Disconnect();
         relay.Stop();
         Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
-    }
-
-    /// <summary>Player B: lines of JSON to the relay, and what it passes on, read as it comes.</summary>
-    class Peer
-    {
-        readonly StreamWriter writer;
-        readonly BlockingCollection<JsonObject> inbox = new BlockingCollection<JsonObject>();
-
-        public Peer(IPEndPoint at)
-        {
-            var tcp = new TcpClient();
-            tcp.Connect(at);
-            writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true };
-            var reader = new StreamReader(tcp.GetStream());
-            new Thread(() => { try { for (string l; (l = reader.ReadLine()) != null;) inbox.Add(JsonNode.Parse(l).AsObject()); } catch (IOException) { } }) { IsBackground = true }.Start();
-        }
-
-        public void Send(JsonObject m) => writer.WriteLine(m.ToJsonString());
-        public void Send(string json) => Send(JsonNode.Parse(json.Replace('\'', '"')).AsObject());
-
-        /// <summary>The next message of that kind, skipping others; null when none came within the wait.</summary>
-        public JsonObject Next(string op, Func<JsonObject, bool> where = null, int wait = 1000)
-        {
-            while (inbox.TryTake(out JsonObject m, wait))
-                if ((string)m["op"] == op && (where == null || where(m))) return m;
-            return null;
-        }
     }
 
     /// <summary>Runs A's frames until the condition holds (the relay passes messages in its own time).</summary>

@@ -1,10 +1,8 @@
 // The orbit lobby over the Photon stand-in (J12) and the failures it rests on. The relay runs in
 // this process on a free port; the other player is a raw client speaking the relay's protocol.
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
 using UnityEngine;
@@ -21,34 +19,6 @@ public class PhotonTests : IDisposable
         PhotonNetwork.Disconnect();
         relay.Stop();
         Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
-    }
-
-    /// <summary>The other player's client: lines of JSON to and from the relay.</summary>
-    internal class Peer
-    {
-        readonly StreamReader reader;
-        readonly StreamWriter writer;
-
-        public Peer(IPEndPoint at)
-        {
-            var tcp = new TcpClient();
-            tcp.Connect(at);
-            tcp.ReceiveTimeout = 3000;
-            reader = new StreamReader(tcp.GetStream());
-            writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true };
-        }
-
-        public void Send(string json) => writer.WriteLine(json.Replace('\'', '"'));
-
-        /// <summary>The next message of that kind, skipping others.</summary>
-        public JsonObject Next(string op, Func<JsonObject, bool> where = null)
-        {
-            while (true)
-            {
-                var m = JsonNode.Parse(reader.ReadLine()).AsObject();
-                if ((string)m["op"] == op && (where == null || where(m))) return m;
-            }
-        }
     }
 
     /// <summary>Player A at Main, gone to planet 1's orbit.</summary>

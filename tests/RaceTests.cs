@@ -90,7 +90,7 @@ public class RaceTests : IDisposable
     public void J14_ASecondPlayerJoinsSeesTheMastersCountdownAndTheRaceStartsWhenBothAreReady()
     {
         var run = Grab();
-        var bob = new PhotonTests.Peer(relay.Address);
+        var bob = new Peer(relay.Address);
         bob.Send("{'op':'join','room':'" + PhotonNetwork.room.name + "','name':'Bob','props':{'READY':false}}");
         bob.Next("joined");
         Until(run, () => PhotonNetwork.room.playerCount == 2, 300, true);
