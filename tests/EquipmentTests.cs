@@ -11,21 +11,11 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-public partial class EquipmentTests : IDisposable
+public partial class EquipmentTests : WithRelay
 {
-    readonly Relay relay = new Relay(new IPEndPoint(IPAddress.Loopback, 0));
     Run run;
     VehicleController vc;
     Peer bob;
-
-    public EquipmentTests() => Environment.SetEnvironmentVariable("PHOTON_SERVER", relay.Address.ToString());
-
-    public void Dispose()
-    {
-        PhotonNetwork.Disconnect();
-        relay.Stop();
-        Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
-    }
 
     Dictionary<int, int> Hits() => bob.read.Where(m => (string)m["op"] == "rpc" && (string)m["method"] == "GotHit")
         .ToDictionary(m => (int)m["view"], m => (int)m["args"][0]);

@@ -8,22 +8,12 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-public class GunTests : IDisposable
+public class GunTests : WithRelay
 {
-    readonly Relay relay = new Relay(new IPEndPoint(IPAddress.Loopback, 0));
     Run run;
     Peer b;
     GameObject mine, remote;
     VehicleController vc;
-
-    public GunTests() => Environment.SetEnvironmentVariable("PHOTON_SERVER", relay.Address.ToString());
-
-    public void Dispose()
-    {
-        PhotonNetwork.Disconnect();
-        relay.Stop();
-        Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
-    }
 
     /// <summary>Runs A's frames until the condition holds (the relay passes messages in its own time).</summary>
     void Until(Func<bool> done)

@@ -1,5 +1,5 @@
-// Test helper: the other player, a raw client of the relay: lines of JSON to it, and what it
-// passes on, read as it comes.
+// Test helpers for network play: a relay in this process on a free port for each test, and the
+// other player, a raw client of the relay: lines of JSON to it, and what it passes on, read as it comes.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -8,6 +8,22 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
+using UnityEngine;
+
+/// <summary>A test with its own relay; the game's hosts find it through PHOTON_SERVER.</summary>
+public abstract class WithRelay : IDisposable
+{
+    protected readonly Relay relay = new Relay(new IPEndPoint(IPAddress.Loopback, 0));
+
+    protected WithRelay() => Environment.SetEnvironmentVariable("PHOTON_SERVER", relay.Address.ToString());
+
+    public void Dispose()
+    {
+        PhotonNetwork.Disconnect();
+        relay.Stop();
+        Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
+    }
+}
 
 class Peer
 {

@@ -8,19 +8,8 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-public class PhotonTests : IDisposable
+public class PhotonTests : WithRelay
 {
-    readonly Relay relay = new Relay(new IPEndPoint(IPAddress.Loopback, 0));
-
-    public PhotonTests() => Environment.SetEnvironmentVariable("PHOTON_SERVER", relay.Address.ToString());
-
-    public void Dispose()
-    {
-        PhotonNetwork.Disconnect();
-        relay.Stop();
-        Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
-    }
-
     /// <summary>Player A at Main, gone to planet 1's orbit.</summary>
     static Run Orbit()
     {

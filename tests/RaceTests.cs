@@ -9,19 +9,8 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class RaceTests : IDisposable
+public class RaceTests : WithRelay
 {
-    readonly Relay relay = new Relay(new IPEndPoint(IPAddress.Loopback, 0));
-
-    public RaceTests() => Environment.SetEnvironmentVariable("PHOTON_SERVER", relay.Address.ToString());
-
-    public void Dispose()
-    {
-        PhotonNetwork.Disconnect();
-        relay.Stop();
-        Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
-    }
-
     /// <summary>Main, planet 1, Speed, track 01, Grab the race!, until the track is loaded.</summary>
     static Run Grab(string login = null)
     {
