@@ -142,7 +142,7 @@ public class GunTests : WithRelay
         JsonObject hit = Heard("rpc", m => (string)m["method"] == "GotHit");
         Assert.Equal((2001, 2, 5, 1), ((int)hit["view"], (int)hit["to"], (int)hit["args"][0], (int)hit["args"][1]["p"]));
         run.Exec("key Space 100");
-        Assert.True(vc.WeaponEnergy < 2);
+        Assert.True(vc.WeaponEnergy < 2.1f); // short of a shot's drain (2), but for what the generator gave since the last one
 
         // B's craft went down: B's client tells A's, and A's HUD counts it
         ToA("KilledIt", "");
