@@ -111,8 +111,7 @@ public class Commands
         int next = 2;
         if (words[1] != "-") go = FindPrefix(words, 1, out next);
         string[] target = words[next].Split('.');
-        Type type = Engine.FindType(target[0]) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(target[0])).FirstOrDefault(t => t != null)
-            ?? throw new HostError("no class " + target[0]);
+        Type type = Engine.FindType(target[0]) ?? throw new HostError("no class " + target[0]);
         string[] args = words.Skip(next + 1).ToArray();
         MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
             .FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Length == args.Length)
