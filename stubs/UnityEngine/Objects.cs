@@ -191,7 +191,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform FindChild(string name) => children.FirstOrDefault(c => c.name == name);
-        public Transform Find(string name) => FindChild(name);
         public System.Collections.IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         internal IEnumerable<Transform> SelfAndDescendants() =>
             new[] { this }.Concat(children.SelectMany(c => c.SelfAndDescendants()));
