@@ -74,20 +74,34 @@ namespace UnityEngine
             touching.UnionWith(now);
         }
 
-        static Vector3 Local(BoxCollider box, Vector3 world) => box.transform.worldToLocalMatrix.MultiplyPoint3x4(world);
+        /// <summary>A point in the box's own space, where the box spans -0.5..0.5 on each axis.</summary>
+        static Vector3 Local(BoxCollider box, Vector3 world)
+        {
+            Vector3 p = box.transform.worldToLocalMatrix.MultiplyPoint3x4(world) - box.center;
+            return new Vector3(p.x / box.size.x, p.y / box.size.y, p.z / box.size.z);
+        }
 
         static bool Inside(BoxCollider box, Vector3 world)
         {
-            Vector3 p = Local(box, world) - box.center;
-            return Mathf.Abs(p.x) <= box.size.x / 2 && Mathf.Abs(p.y) <= box.size.y / 2 && Mathf.Abs(p.z) <= box.size.z / 2;
+            Vector3 p = Local(box, world);
+            return Mathf.Abs(p.x) <= 0.5f && Mathf.Abs(p.y) <= 0.5f && Mathf.Abs(p.z) <= 0.5f;
         }
 
-        /// <summary>Whether the segment from a (outside) to b meets the box: a ray test that stops at b.</summary>
+        /// <summary>Whether the segment from a to b meets the box (slab test in the box's space).</summary>
         static bool SegmentHits(BoxCollider box, Vector3 a, Vector3 b)
         {
-            Vector3 start = Local(box, a), normal = Vector3.zero;
-            float t = 1;
-            return Physics.HitBox(box, start, Local(box, b) - start, ref t, ref normal);
+            Vector3 p = Local(box, a), d = Local(box, b) - p;
+            float t0 = 0, t1 = 1;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = i == 0 ? p.x : i == 1 ? p.y : p.z, v = i == 0 ? d.x : i == 1 ? d.y : d.z;
+                if (Mathf.Abs(v) < 1e-9f) { if (Mathf.Abs(o) > 0.5f) return false; continue; }
+                float ta = (-0.5f - o) / v, tb = (0.5f - o) / v;
+                t0 = Mathf.Max(t0, Mathf.Min(ta, tb));
+                t1 = Mathf.Min(t1, Mathf.Max(ta, tb));
+                if (t0 > t1) return false;
+            }
+            return true;
         }
 
         /// <summary>Oriented boxes overlap unless one of their 15 separating axes parts them.</summary>

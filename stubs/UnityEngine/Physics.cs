@@ -112,7 +112,7 @@ namespace UnityEngine
         }
 
         /// <summary>Slab test from outside the box: the entry distance and the face's outward normal.</summary>
-        internal static bool HitBox(BoxCollider box, Vector3 o, Vector3 d, ref float best, ref Vector3 normal)
+        static bool HitBox(BoxCollider box, Vector3 o, Vector3 d, ref float best, ref Vector3 normal)
         {
             Vector3 min = box.center - box.size * 0.5f, max = box.center + box.size * 0.5f;
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
