@@ -160,6 +160,8 @@ public partial class EquipmentTests : WithRelay
         var mines = Engine.Objects.Where(g => g.name == "TrapMine(Clone)").ToList();
         Assert.Equal(3, mines.Count);
         Assert.Equal("DropSound", Played());
+        // the craft moves on from the mines it dropped right behind it, so that its own hover cannot touch them
+        vc.transform.position += vc.transform.forward * 6;
         Vector3 right = mines[0].transform.position, side = vc.transform.right;
         Assert.Equal(2, Vector3.Distance(right, mines[1].transform.position), 2);
 
