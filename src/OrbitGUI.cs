@@ -166,7 +166,7 @@ public class OrbitGUI : MonoBehaviour {
 			if (GUILayout.Button("Close", GUI.skin.customStyles[9]) && !grabbed){
 
 				hrnet.DisconnectFromPhoton();
-				DestroyImmediate(hrnet);
+				DestroyImmediate(code);
 				Application.LoadLevel ("Main");
 			}
 			GUILayout.Space (80);

@@ -1476,7 +1476,7 @@ public class VehicleController : MonoBehaviour {
 			if(GUILayout.Button("YES",GUI.skin.customStyles[47])) {
 				HRNetwork HRNW=(HRNetwork)GameObject.Find("Code").GetComponent("HRNetwork");
 				HRNW.DisconnectFromPhoton();
-				Destroy(HRNW);
+				Destroy(GameObject.Find("Code"));
 				Application.LoadLevel("Main");
 			}
 			GUILayout.FlexibleSpace();

@@ -36,6 +36,8 @@ public class PhotonTests : WithRelay
     public void J12_OrbitLobbyCountsOpenRoomsPerLeagueAndGrabJoinsTheOpenRoom()
     {
         var run = Orbit();
+        // Close, then the planet again: a fresh orbit screen, not the old "Code" left behind
+        Assert.DoesNotContain("Exception", run.Exec("click Close", "frames 2", "click Bridge", "frames 2", "click Planet 1", "frames 60"));
         Assert.Equal(PeerState.JoinedLobby, PhotonNetwork.connectionStateDetailed);
         string screen = Screen(run);
         Assert.Contains("\"Choose a league and a track.\"", screen);

@@ -134,6 +134,10 @@ public class RaceTests : WithRelay
         Assert.Contains("Button \"NO\"", run.Exec("key P", "click EXIT", "frames 2", "screen"));
         Assert.DoesNotContain("EXIT", run.Exec("click NO", "frames 2", "screen"));
         Assert.Contains("level Main loaded", run.Exec("key P", "click EXIT", "frames 2", "click YES", "frames 2"));
+        Assert.DoesNotContain("Exception", run.Exec("click Bridge", "frames 2", "click Planet 1", "frames 60"));
+        screen = Screen(run);
+        Assert.Contains("\"Choose a league and a track.\"", screen);
+        Assert.Equal(3, screen.Split('\n').Count(l => l.Contains("\"(0)\"")));
     }
 
     [Fact]
