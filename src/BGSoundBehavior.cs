@@ -6,11 +6,11 @@ public class BGSoundBehavior : MonoBehaviour {
 		
 	void Start () {
 	
-		GameObject existing = GameObject.Find("BGSound");
+		Object[] players = FindObjectsOfType(typeof(BGSoundBehavior));
 	
-		// If another object named BGSound already exists, this copy removes itself, so only one
+		// If another music player already exists, this copy removes itself, so only one
 		// music player survives level loads.
-		if(existing != null && existing != gameObject)
+		if(players.Length > 1)
 			{
 				DestroyImmediate(gameObject);
 			}

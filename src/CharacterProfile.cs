@@ -90,7 +90,7 @@ public class CharacterProfile : MonoBehaviour {
 	public void AddXP (int XP){				//Add XP for events and update level
 		xp = xp + XP;
 		int temp = 0;
-		while(xp > LevelXP[temp] && temp < 50){temp++;}
+		while(temp < 50 && xp > LevelXP[temp]){temp++;}
 		level = temp;
 		
 		if(level < 49){

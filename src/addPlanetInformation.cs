@@ -11,15 +11,15 @@ public class addPlanetInformation : MonoBehaviour
 
 	void Start() 
 	{
-		// A trailing newline yields an empty last line, which has no comma and throws.
+		// A trailing newline yields an empty last line, which has no comma and is skipped.
 		string[] lines = asset.text.Split('\n');
 		
 		foreach (string str in lines)
 		{
-			string[] vals = str.Split(',');
+			string[] vals = str.Split(new char[] {','}, 2);
 			
-			// Each line needs a comma, or vals[1] throws; a repeated key makes Add throw.
-			planetInfos.Add(vals[0], vals[1]);
+			// A line without a comma is skipped; the value keeps its own commas; a repeated key makes Add throw.
+			if(vals.Length > 1) planetInfos.Add(vals[0], vals[1]);
 		}
 	}
 	

@@ -206,7 +206,8 @@ public class MenuTests
         var run = new Run("planet_information");
         string screen = run.Exec("frames 1", "screen");
         Assert.Contains("Box \"Planet 1\" [style0]", screen);
-        Assert.Contains("Box \"A dry world of canyons", screen);
+        Assert.Contains("Box \"A dry world of canyons, dust and old mining roads.", screen);
+        Assert.DoesNotContain("Exception", screen);
         foreach (var track in new[] { "Track 01", "Track 02", "Track 03" }) Assert.Contains("Button \"" + track + "\"", screen);
         Assert.Contains("level main_menu loaded", run.Exec("click Return to Ship", "frames 2"));
         Assert.Contains("01_test_track", new Run("planet_information").Exec("frames 1", "click Track 02", "frames 1"));

@@ -27,6 +27,10 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
             Engine.Clone(original, position, rotation, null);
 
+        public static Object[] FindObjectsOfType(Type type) =>
+            Engine.sceneObjects.Where(g => !g.destroyed && g.active).SelectMany(g => g.components)
+                .Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
         public static implicit operator bool(Object exists) => !IsNull(exists);
         public static bool operator ==(Object a, Object b) =>
