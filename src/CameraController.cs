@@ -65,7 +65,7 @@ public class CameraController : MonoBehaviour {
 				}
 				
 				cCamBase = transform.position;
-				cCamTarget = target.position;
+				cCamTarget = actCamTarget;
 			}
 			else
 			{

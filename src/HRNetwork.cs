@@ -223,7 +223,7 @@ public class HRNetwork : MonoBehaviour
 						PhotonNetwork.room.open = false;
 						bool globalReady = true;
 						foreach(PhotonPlayer p in PhotonNetwork.playerList) {
-							if(!(bool)p.customProperties["READY"])
+							if(!(bool)(p.customProperties["READY"] ?? false))
 								globalReady = false;
 						}
 						if(globalReady)
@@ -240,8 +240,8 @@ public class HRNetwork : MonoBehaviour
 						updateTime = Time.time;
 						
 						// Non-master clients copy the master's countdown and never compute their
-						// own.
-						remainingWaitTime = (int)PhotonNetwork.masterClient.customProperties["COUNTDOWN"];
+						// own; until the master has published one, the last value stays.
+						remainingWaitTime = (int)(PhotonNetwork.masterClient.customProperties["COUNTDOWN"] ?? remainingWaitTime);
 					}
 					
 					if(remainingWaitTime > 0)
@@ -548,6 +548,7 @@ public class HRNetwork : MonoBehaviour
             if (!foundRoom)
             {
                 PhotonNetwork.CreateRoom(currRoom + UnityEngine.Random.Range(1, 999999).ToString());
+                Joining = true;
             }
         }
 	}

@@ -13,7 +13,7 @@ public class SlowDownBehavior : MonoBehaviour {
 	void Update () {	
 		// Growth starts after getActiveTime and stops once x scale reaches maxSize.
 		if (gameObject.transform.localScale.x < maxSize && Time.fixedTime - activationTime > getActiveTime) {
-			gameObject.transform.localScale = Vector3.Lerp (gameObject.transform.localScale, new Vector3 (maxSize, maxSize, maxSize), Time.fixedDeltaTime);
+			gameObject.transform.localScale = Vector3.Lerp (gameObject.transform.localScale, new Vector3 (maxSize, maxSize, maxSize), Time.deltaTime);
 		}
 
 		// The parent is destroyed once getActiveTime + lifeTime has passed since Start.

@@ -793,8 +793,8 @@ public class VehicleController : MonoBehaviour {
 							}
 							BoosterSound.volume=BoosterSoundVolume;
 							// The volume steps down by fixedDeltaTime and can pass zero without
-							// equalling it, so this exact check might not stop the sound.
-							if (BoosterSoundVolume==0) {
+							// equalling it, so the sound stops at or below zero.
+							if (BoosterSoundVolume<=0) {
 								BoosterSound.Stop();
 							}
 							boost=false;
@@ -805,7 +805,7 @@ public class VehicleController : MonoBehaviour {
 							BoosterSoundVolume-=Time.fixedDeltaTime;
 						}
 						BoosterSound.volume=BoosterSoundVolume;
-						if (BoosterSoundVolume==0) {
+						if (BoosterSoundVolume<=0) {
 							BoosterSound.Stop();
 						}
 						boost=false;
@@ -1053,7 +1053,8 @@ public class VehicleController : MonoBehaviour {
 			if (systemsOnline) {
 				// The lock builds while an enemy stays inside maxLeadAngle, up to MaxTargetLock
 				// minus TargetValue, and the gun axis turns from forward to the lead vector in
-				// step with it. Once full, the lock holds until the target is lost.
+				// step with it. Once full, the lock holds until the target is lost. It builds and
+				// decays by the frame's time, once a frame, at the repaint.
 				if (TargetInLock==MaxTargetLock-TargetValue || TargetLocked) {
 					GunAxis=targetVector;
 					TargetLocked=true;
@@ -1062,14 +1063,15 @@ public class VehicleController : MonoBehaviour {
 				}
 				
 				
+				float lockStep=Event.current.type==EventType.Repaint ? Time.deltaTime : 0;
 				if (ClosestEnemyPosition==Vector3.zero || !insideLock) {
 					TargetLocked=false;
-					TargetInLock-=Time.fixedDeltaTime;
+					TargetInLock-=lockStep;
 					if (TargetInLock<0) {
 						TargetInLock=0;
 					}
 				} else {
-					TargetInLock+=Time.fixedDeltaTime;
+					TargetInLock+=lockStep;
 					if (TargetInLock>MaxTargetLock-TargetValue) {
 						TargetInLock=MaxTargetLock-TargetValue;
 					}
@@ -1367,20 +1369,19 @@ public class VehicleController : MonoBehaviour {
 //quadratic formula
 			float projectileSpeed=guns.Speed*.8f;
 			
-			// e and f scale the projectile speed by the target's local x and z offsets; g is the
-			// difference of the target's velocity-to-offset ratios on those axes.
-			float e=projectileSpeed/localTargetPosition.x;
-			float f=projectileSpeed/localTargetPosition.z;
+			// e and f scale the projectile speed by the target's local z and x offsets; g is the
+			// target's velocity crossed with its offset on those axes (x is zero, as go looks at it).
+			float e=projectileSpeed*localTargetPosition.z;
+			float f=projectileSpeed*localTargetPosition.x;
 			
-			float g=localTargetVel.x/localTargetPosition.x-localTargetVel.z/localTargetPosition.z;
+			float g=localTargetVel.x*localTargetPosition.z-localTargetVel.z*localTargetPosition.x;
 			
-			// Lead angle from the quadratic in local target space; Sqrt of a negative discriminant
-			// gives NaN, and localTargetPosition.x or .z of zero divides by zero, so the gun axis
-			// can become NaN or infinite.
-			float angle=Mathf.Atan(1/(2*(f*f-g*g))*(-2*e*f+Mathf.Sqrt(4*f*f*g*g+4*e*e*g*g-4*g*g*g*g)));
+			// Lead angle (its tangent) from the quadratic in local target space; Sqrt of a negative
+			// discriminant, a target faster across than the projectile, gives NaN.
+			float angle=Mathf.Atan(1/(2*(e*e-g*g))*(2*e*f+Mathf.Sqrt(4*f*f*g*g+4*e*e*g*g-4*g*g*g*g)));
 			
 			go.transform.RotateAround(go.transform.up,angle);
-			result=go.transform.right;
+			result=go.transform.forward;
 			ClosestEnemyPosition=otherPlayer.rigidbody.position;
 			
 			if (Vector3.Angle(Vehicle.transform.forward,otherPlayer.rigidbody.position-Vehicle.transform.position)<=maxLeadAngle) {

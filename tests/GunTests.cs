@@ -119,9 +119,9 @@ public class GunTests : WithRelay
         Race();
         Until(() => vc.WeaponEnergy > 1);
         Assert.Contains("Label \"\" [style28]\nLabel \"0\" [style26]\nLabel \"0\" [style26]", run.Exec("screen"));
-        // hovering craft never stand quite still: the lead is reckoned from the sideways drift
-        Vector3 at = remote.transform.position, drift = mine.transform.right * 0.5f;
-        for (int i = 0; i < 120; i++) { Packet((0, V(at)), (1, V(drift))); run.Exec("frames 1"); }
+        // B stands still ahead: the lead is reckoned all the same, toward B
+        Vector3 at = remote.transform.position;
+        for (int i = 0; i < 120; i++) { Packet((0, V(at))); run.Exec("frames 1"); }
         string screen = run.Exec("screen");
         Assert.Contains("Box <TargetRectLock>", screen);
         Assert.Contains("Label \"100.0\" [style30]", screen);

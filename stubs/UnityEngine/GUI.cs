@@ -8,6 +8,15 @@ using System.Linq;
 
 namespace UnityEngine
 {
+    public enum EventType { Repaint }
+
+    /// <summary>The GUI event OnGUI handles: here OnGUI runs once a frame, so always that frame's repaint.</summary>
+    public class Event
+    {
+        public static Event current { get; } = new Event();
+        public EventType type => EventType.Repaint;
+    }
+
     public static class GUI
     {
         static GUISkin currentSkin;
