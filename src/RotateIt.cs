@@ -13,7 +13,7 @@ public class RotateIt : MonoBehaviour {
 	void Update () {
 		if (rotor != null) {
 			// Turns the rotor about its own up axis by speed per second, scaled by frame time.
-			rotor.transform.RotateAroundLocal(rotor.transform.up, speed*Time.deltaTime);
+			rotor.transform.RotateAroundLocal(Vector3.up, speed*Time.deltaTime);
 		}
 	}
 }

@@ -8,7 +8,7 @@ public class ScatterObjects : MonoBehaviour {
 	public int Count;
 	public float Deviation;
 	public List<GameObject> toScatterObjects = new List<GameObject>();
-	public GameObject newScatterObject = new GameObject();
+	public GameObject newScatterObject;
 
 	public static ScatterObjects Create() {
 		GameObject gameObject = new GameObject();
@@ -26,7 +26,7 @@ public class ScatterObjects : MonoBehaviour {
 			float xScale = Random.Range(scale - Deviation, scale + Deviation);
 			// Picks one source at random per copy and places it in a cube of side 2 * Radius
 			// around Center.
-			GameObject newO = (GameObject)Instantiate(toScatterObjects[idx], Center + location, new Quaternion(Random.Range(0f, 1f), Random.Range(0f, 1f), Random.Range(0f, 1f), Random.Range(0f, 1f)));
+			GameObject newO = (GameObject)Instantiate(toScatterObjects[idx], Center + location, Quaternion.Euler(Random.Range(0f, 360f), Random.Range(0f, 360f), Random.Range(0f, 360f)));
 			newO.transform.parent = gameObject.transform;
 			// Every copy is parented here so del can remove them all together.
 			newO.transform.localScale = new Vector3(scale, zScale, xScale);

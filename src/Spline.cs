@@ -2,10 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public class Spline : MonoBehaviour {
-	public static LineRenderer lr;
-	public static MeshFilter mf;
-	public static MeshRenderer mr;
-	public static MeshCollider mc;
+	public LineRenderer lr;
+	public MeshFilter mf;
+	public MeshRenderer mr;
+	public MeshCollider mc;
 	public bool closed = false;
 	public List<GameObject> points = new List<GameObject>();
 	public Material checkMat;
@@ -48,14 +48,15 @@ public class Spline : MonoBehaviour {
 	public static Spline Create()
 	{
 			GameObject splineObject = new GameObject();
-			lr = splineObject.AddComponent<LineRenderer>();
-			mf = splineObject.AddComponent<MeshFilter>();
-			mr = splineObject.AddComponent<MeshRenderer>();
+			LineRenderer lr = splineObject.AddComponent<LineRenderer>();
+			MeshFilter mf = splineObject.AddComponent<MeshFilter>();
+			MeshRenderer mr = splineObject.AddComponent<MeshRenderer>();
 			// Width is set before the Spline component exists; it is rescaled later in
 			// calculateInterpolation from the summed point spacing.
 			lr.SetWidth(0.1f, 0.1f);
 			Spline spline = splineObject.AddComponent<Spline>();
-			mc = splineObject.AddComponent<MeshCollider>();
+			spline.lr = lr; spline.mf = mf; spline.mr = mr;
+			spline.mc = splineObject.AddComponent<MeshCollider>();
 
 			// Two points are the least a segment needs; calculateInterpolation would otherwise
 			// just add one and return.
@@ -123,8 +124,10 @@ public class Spline : MonoBehaviour {
 			point.transform.position = points[InsertPos].transform.position + new Vector3(50,0,0);
 		else
 		{
-			// With an out-of-range InsertPos the two new empty objects are left in the scene and
+			// With an out-of-range InsertPos the two new empty objects are removed again and
 			// InsertPos is clamped to the last index.
+			DestroyImmediate(point);
+			DestroyImmediate(tangent);
 			InsertPos = points.Count-1;
 			return;
 		}
@@ -201,8 +204,8 @@ public class Spline : MonoBehaviour {
 			}
 
 			// Every cross section is read with crs0's length, so all CrossSection components on a
-			// spline need the same number of points.
-			Vector2[] CS = new Vector2[crs0.Length];
+			// spline need the same number of points; createMesh sizes its arrays from CS.
+			CS = new Vector2[crs0.Length];
 
 			Vector3 pointPoint = new Vector3();
 			float tt = 0;
@@ -360,6 +363,7 @@ public class Spline : MonoBehaviour {
 				twist.Add(sp1.twist);
 				width.Add(sp1.width);
 				Bumpyness.Add(sp1.bumpyness);
+				CS = new Vector2[crs1.Length];
 				for(int i=0;i<CS.Length;i++)
 				{
 					float x = crs1.Points[i].x;
@@ -446,16 +450,16 @@ public class Spline : MonoBehaviour {
 				{
 					lr.SetPosition(i,interpolation[i]);
 				}
+			}
 
-				// allPathLength is rebuilt only on closed splines; entry k is the arc length up to
-				// interpolation[k], and createMesh reads its last entry as the full length.
-				allPathLength.Clear();
-				allPathLength.Add(0);
-				for(int i=0;i<interpolation.Count-1;i++)
-				{
-					allPathLength.Add(allPathLength[allPathLength.Count-1]+(interpolation[i] - interpolation[i+1]).magnitude);
+			// allPathLength is rebuilt on open and closed splines; entry k is the arc length up to
+			// interpolation[k], and createMesh reads its last entry as the full length.
+			allPathLength.Clear();
+			allPathLength.Add(0);
+			for(int i=0;i<interpolation.Count-1;i++)
+			{
+				allPathLength.Add(allPathLength[allPathLength.Count-1]+(interpolation[i] - interpolation[i+1]).magnitude);
 
-				}
 			}
 		}
 		catch{}
@@ -784,9 +788,10 @@ public class Spline : MonoBehaviour {
 		mesh.triangles = tris;
 		mesh.RecalculateBounds();
 		mesh.RecalculateNormals();
-		mesh.Optimize();
-		// Tangents are assigned after Optimize and after the normals are recomputed.
+		// Tangents are assigned after the normals are recomputed and before Optimize, which may
+		// reorder the vertices.
 		mesh.tangents = tang;
+		mesh.Optimize();
 
 
 		mf.sharedMesh = mesh;
@@ -929,7 +934,7 @@ public class Spline : MonoBehaviour {
 		}
 		// If the track ends before all eight slots are placed, placement carries on from the start
 		// of the path.
-		if(j>1)
+		if(j>0)
 		{
 			PathLength = 0;
 			{
@@ -997,7 +1002,7 @@ public class Spline : MonoBehaviour {
 			{
 				// Heightmap arrays are indexed [row, column], so row i maps to world z and column
 				// j to world x.
-				Vector3 vec = new Vector3((j+0.5f)*tz,terrainData.size.y,(i+0.5f)*tx);
+				Vector3 vec = new Vector3((j+0.5f)*tx,terrainData.size.y,(i+0.5f)*tz);
 				Ray r = new Ray(vec,-Vector3.up);
 
 					if(Physics.Raycast(r,out hit,10000))
@@ -1086,6 +1091,8 @@ public class Spline : MonoBehaviour {
 		miniMap.Apply();
 		GameObject Level = GameObject.Find("LevelOrigin"); 
 		GameObject Level2 = GameObject.Find("LevelMax"); 
+		// The terrain collider is turned off so the rays hit only the road collider.
+		Terra.collider.enabled = false;
 		mc.enabled = false;
 		mc.enabled = true;
 		RaycastHit hit;

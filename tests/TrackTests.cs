@@ -30,7 +30,16 @@ public class TrackTests
         Assert.Equal(new Vector3(270, 40, 430), track.points[2].transform.position);
         Assert.Equal("t3", track.points[3].transform.GetChild(0).name);
 
-        Assert.Contains("Spline (enabled) closed=False points=[p0, p1]", run.Exec("call - Spline.Create"));
+        Assert.Matches(@"Spline \(enabled\) .*closed=False points=\[p0, p1\]", run.Exec("call - Spline.Create"));
+
+        // the profiles get a fifth point and the new open spline the road's: each spline builds its own mesh
+        Spline fresh = Engine.Objects.Select(g => g.GetComponent<Spline>()).Last(s => s != null);
+        foreach (var profile in new[] { "CrossSection", "CrossSectionNarrow" }) Run.Find(profile).GetComponent<CrossSection>().AddPoint(new Vector2(0, 1));
+        foreach (GameObject point in fresh.points) point.GetComponent<SplinePoint>().CrossSection = Run.Find("CrossSection");
+        Assert.DoesNotContain("Exception", run.Exec("move p3 240 40 430", "frames 1"));
+        foreach (Spline spline in new[] { track, fresh })
+            Assert.Equal(spline.interpolation.Count * 5, spline.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+        Assert.Equal(fresh.interpolation.Count, fresh.allPathLength.Count);
     }
 
     [Fact]
@@ -49,7 +58,9 @@ public class TrackTests
         }
         run.Exec("call Scatter ScatterObjects.del");
         Assert.Equal(0, scatter.transform.childCount);
+        int objects = Engine.Objects.Count();
         Assert.Contains("ScatterObjects (enabled)", run.Exec("call - ScatterObjects.Create"));
+        Assert.Equal(objects + 1, Engine.Objects.Count());
     }
 
     [Fact]
