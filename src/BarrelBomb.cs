@@ -38,7 +38,7 @@ public class BarrelBomb : Equipment {
 		
 		if(PhotonNetwork.connectionStateDetailed == PeerState.Joined)
 		{
-			GameObject Missile = PhotonNetwork.Instantiate("BarrelBomb", SecondaryWeaponSlot.transform.position,SecondaryWeaponSlot.rotation,1) as GameObject;
+			GameObject Missile = PhotonNetwork.Instantiate("BarrelBomb", SecondaryWeaponSlot.transform.position,SecondaryWeaponSlot.rotation,1);
 			// The bomb inherits the vehicle's velocity, so it leaves moving with the vehicle.
 			Missile.rigidbody.velocity = myVehicle.rigidbody.velocity;
 		}

@@ -52,10 +52,9 @@ public class CameraController : MonoBehaviour {
 				transform.rotation = Quaternion.Slerp(transform.rotation, T.transform.rotation, Time.fixedDeltaTime * 3);
 				
 				// Abbruchkritierien
-				Vector3 candidate = cCamBase - actCamBase;
 				// Lerping ends only when both the last camera position and the stored target point
 				// lie within 0.01 of their desired points.
-				if(candidate.magnitude< 0.01)
+				if((cCamBase - actCamBase).magnitude< 0.01)
 				{
 					
 					if((cCamTarget - actCamTarget).magnitude<0.01)
@@ -107,12 +106,8 @@ public class CameraController : MonoBehaviour {
 	
 	Vector3 GetOffset (Vector3 setpoint, Vector3 val)
 	{
-		Vector3 o = new Vector3();
-		 
 	    Vector3 error = setpoint - val;		// Calculate Difference to target
-	    o = KP * error;
-		
-		return o;
+		return KP * error;
 	}
 	
 	/// <summary>

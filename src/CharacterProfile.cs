@@ -176,23 +176,23 @@ public class CharacterProfile : MonoBehaviour {
 	/// Level 3 with speedMod 0.05 gives 1.15.
 	/// </summary>
 	public float SpeedMod{
-		get{return 1+(float)speedLevel*speedMod;}
+		get{return 1+speedLevel*speedMod;}
 		
 	}
 	public float HandlingMod{
-		get{return 1+(float)handlingLevel*handlingMod;}
+		get{return 1+handlingLevel*handlingMod;}
 		
 	}
 	public float GeneratorMod{
-		get{return 1+(float)generatorLevel*generatorMod;}
+		get{return 1+generatorLevel*generatorMod;}
 		
 	}
 	public float TargetMod{
-		get{return 1+(float)targetLevel*targetMod;}
+		get{return 1+targetLevel*targetMod;}
 		
 	}
 	public float EnergyMod{
-		get{return 1+(float)energyLevel*energyMod;}
+		get{return 1+energyLevel*energyMod;}
 		
 	}
 
@@ -260,7 +260,7 @@ public class CharacterProfile : MonoBehaviour {
 		// Decodes highest bit first: a nonzero quotient marks the index, and the remainder carries
 		// on to lower bits.
 		for(int i = unlockedVehicles.Length-1;i>=0;i--){
-			if((int)(temp/(int)Mathf.Pow(2,i)) != 0){
+			if(temp/(int)Mathf.Pow(2,i) != 0){
 				unlockedVehicles[i] = true;
 			} else {
 				unlockedVehicles[i] = false;
@@ -271,7 +271,7 @@ public class CharacterProfile : MonoBehaviour {
 		
 		temp = PlayerPrefs.GetInt("uC",52);
 		for(int i = unlockedColors.Length-1;i>=0;i--){
-			if((int)(temp/(int)Mathf.Pow(2,i)) != 0){
+			if(temp/(int)Mathf.Pow(2,i) != 0){
 				unlockedColors[i] = true;
 			} else {
 				unlockedColors[i] = false;
@@ -280,7 +280,7 @@ public class CharacterProfile : MonoBehaviour {
 		}
 		temp = PlayerPrefs.GetInt("uW",7);
 		for(int i = unlockedWeapons.Length-1;i>=0;i--){
-			if((int)(temp/(int)Mathf.Pow(2,i)) != 0){
+			if(temp/(int)Mathf.Pow(2,i) != 0){
 				unlockedWeapons[i] = true;
 			} else {
 				unlockedWeapons[i] = false;
@@ -289,7 +289,7 @@ public class CharacterProfile : MonoBehaviour {
 		}
 		temp = PlayerPrefs.GetInt("uE",3);
 		for(int i = unlockedEquipment.Length-1;i>=0;i--){
-			if((int)(temp/(int)Mathf.Pow(2,i)) != 0){
+			if(temp/(int)Mathf.Pow(2,i) != 0){
 				unlockedEquipment[i] = true;
 			} else {
 				unlockedEquipment[i] = false;

@@ -21,8 +21,8 @@ public class Guns : MonoBehaviour
     {
         get
         {
-            Transform tmp = gameObject.transform.FindChild("GUN" + ((int)firePos).ToString("D2"));
-            return tmp.transform.FindChild("Projectile");
+            Transform tmp = gameObject.transform.FindChild("GUN" + firePos.ToString("D2"));
+            return tmp.FindChild("Projectile");
         }
     }
     /// <summary>
@@ -45,11 +45,11 @@ public class Guns : MonoBehaviour
         {
             // Prefab and texture names use the one-based selection, so selectedWeapon 0 loads
             // GUN01 and selectedTexture 2 loads SF03TEX.
-            GameObject gun = (GameObject)Resources.Load("GUN" + ((int)(selectedWeapon + 1)).ToString("D2"));
+            GameObject gun = (GameObject)Resources.Load("GUN" + (selectedWeapon + 1).ToString("D2"));
             gun = (GameObject)Instantiate(gun, mp.position, mp.rotation);
             gun.transform.localScale = parent.localScale;
-            Texture2D gunTex = (Texture2D)Resources.Load("SF" + ((int)(selectedTexture + 1)).ToString("D2") + "TEX");
-            ((MeshRenderer)gun.transform.FindChild("GM" + ((int)(selectedWeapon + 1)).ToString("D2")).GetComponent("MeshRenderer")).material.SetTexture("_MainTex", gunTex);
+            Texture2D gunTex = (Texture2D)Resources.Load("SF" + (selectedTexture + 1).ToString("D2") + "TEX");
+            ((MeshRenderer)gun.transform.FindChild("GM" + (selectedWeapon + 1).ToString("D2")).GetComponent("MeshRenderer")).material.SetTexture("_MainTex", gunTex);
             GunStats myStats = (GunStats)gun.GetComponent("GunStats");
             // Every mounted gun overwrites these, so the stats of the last gun mounted are the
             // ones kept.
@@ -57,7 +57,7 @@ public class Guns : MonoBehaviour
             Drain = myStats.Drain;
             Damage = myStats.Damage;
             Speed = myStats.Speed;
-            gun.name = "GUN" + ((int)count).ToString("D2");
+            gun.name = "GUN" + count.ToString("D2");
             gun.transform.parent = parent;
             count++;
         }
@@ -67,7 +67,7 @@ public class Guns : MonoBehaviour
     {
         if (!all)
         {
-            Transform gun = Vehicle.transform.FindChild("GUN" + ((int)(firePos)).ToString("D2"));
+            Transform gun = Vehicle.transform.FindChild("GUN" + firePos.ToString("D2"));
             Transform firePoint = gun.transform.FindChild("Projectile");
             firePoint.LookAt(firePoint.position + 1000f * direction);
             // Spawns the shot ahead of the muzzle by two physics steps of ship movement, so it
@@ -78,7 +78,7 @@ public class Guns : MonoBehaviour
             // advances when offline.
             if (PhotonNetwork.connectionStateDetailed == PeerState.Joined)
             {
-                GameObject tmp = (GameObject)PhotonNetwork.Instantiate("Projectile" + ((int)(selectedWeapon + 1)).ToString("D2"), firePoint.position + vel, firePoint.rotation, 1);
+                GameObject tmp = PhotonNetwork.Instantiate("Projectile" + (selectedWeapon + 1).ToString("D2"), firePoint.position + vel, firePoint.rotation, 1);
                 Projectile myProjectile = (Projectile)tmp.GetComponent("Projectile");
                 myProjectile.WeaponNumber = selectedWeapon;
                 myProjectile.damage = Damage;

@@ -95,15 +95,13 @@ public class HRNetwork : MonoBehaviour
 		
 		
 		spawned = false;
-		bool b = false;
-		int c = 0;
 		// Both keys are seeded here because the ready check casts READY to bool for every player.
 		if(!props.ContainsKey("READY")) {
-			props.Add("READY", b);
+			props.Add("READY", false);
 		}
 	
 		if(!props.ContainsKey("COUNTDOWN")) {
-			props.Add("COUNTDOWN", c);
+			props.Add("COUNTDOWN", 0);
 		}
 		
 	    scaleFactor= 20f;

@@ -99,7 +99,7 @@ public class IngameGUI : MonoBehaviour
         // Layout is authored for a 1280x768 virtual screen; this scale maps it to the real window,
         // so all Rect values below are in those virtual units and stretch non-uniformly on other
         // aspect ratios.
-        GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3((float)Screen.width / 1280.0f, (float)Screen.height / 768.0f, 1f));
+        GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(Screen.width / 1280.0f, Screen.height / 768.0f, 1f));
         
 
         //lap & time

@@ -20,7 +20,7 @@ public class LandingPageGUI : MonoBehaviour {
 		GUI.skin = _interfaceSkin;
 	
 		// Same 1280x768 virtual layout scaling as the race HUD.
-		GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3((float)Screen.width / 1280.0f, (float)Screen.height / 768.0f, 1f));
+		GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(Screen.width / 1280.0f, Screen.height / 768.0f, 1f));
 		GUI.DrawTexture(new Rect(0,0,1280,768),back);
 
 		GUILayout.BeginArea(new Rect(100, 100, 800, 200));

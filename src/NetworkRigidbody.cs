@@ -38,7 +38,7 @@ public class NetworkRigidbody : MonoBehaviour
 			rigidbody.useGravity = false;
 			float delta = Time.fixedTime - lastTimestamp + Time.fixedDeltaTime*2;
 			if (delta < m_ExtrapolationLimit) {
-				float angle = delta * stateAngularVelocity.magnitude * 57.29578f;
+				float angle = delta * stateAngularVelocity.magnitude * Mathf.Rad2Deg;
 				Quaternion rotDelta = Quaternion.AngleAxis(angle, stateAngularVelocity);
 				rigidbody.position = Vector3.Lerp(rigidbody.position, statePos + stateVelocity * delta, Time.fixedDeltaTime*8);
 				rigidbody.rotation = Quaternion.Lerp(rigidbody.rotation, rotDelta * stateRot, Time.fixedDeltaTime*10);

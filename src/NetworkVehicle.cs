@@ -104,14 +104,6 @@ public class NetworkVehicle : MonoBehaviour
 			float Propulsion = vc.Propulsion;
 			bool EnginesOn = engines.EnginesOn;
 			bool BoosterOn = engines.BoosterOn;
-			float Progress = this.Progress;
-			float Pitch = this.Pitch;
-			float Volume = this.Volume;
-			float BoosterVol = this.BoosterVol;
-			float ShieldAlpha = this.ShieldAlpha;
-			int SelectedTexture = this.SelectedTexture;
-			int SelectedWeapon = this.SelectedWeapon;
-			bool Invunerable = this.Invunerable;
 			bool DeathAnimOn = vc.DeathAnimOn;
 			
 			// These writes must stay in the same order and count as the reads below, one value per
@@ -150,48 +142,32 @@ public class NetworkVehicle : MonoBehaviour
 			// Received data is never applied to the local player's own craft.
 			if (!myVehicle) {
 				//othrPlayer: receive other players data
-				Vector3 pos = Vector3.zero;
-				Vector3 velocity = Vector3.zero;
-				Quaternion rot = Quaternion.identity;
-				Vector3 angularVelocity = Vector3.zero;
-				float TrailAlpha = 0.0f;
 				// Hover emission travels as four separate floats, so hover.Emission needs at least
 				// four entries on both sides.
 				float[] HoverEmissions = new float[4]{0,0,0,0};
-				float Propulsion = 0.0f;
-				bool EnginesOn = false;
-				bool BoosterOn = false;
-				float Progress = 0.0f;
-				float Pitch = 1.0f;
-				float Volume = 0.8f;
-				float BoosterVol =  0.0f;
-				float ShieldAlpha = 0.0f;
-				int SelectedTexture = 0;
-				int SelectedWeapon = 0;
-				bool DeathAnimOn = false;
 
 			
-				pos = (Vector3) stream.ReceiveNext();		
-				velocity = (Vector3) stream.ReceiveNext();		
-				rot = (Quaternion) stream.ReceiveNext();
-				angularVelocity = (Vector3) stream.ReceiveNext();
-				TrailAlpha = (float) stream.ReceiveNext();
+				Vector3 pos = (Vector3) stream.ReceiveNext();		
+				Vector3 velocity = (Vector3) stream.ReceiveNext();		
+				Quaternion rot = (Quaternion) stream.ReceiveNext();
+				Vector3 angularVelocity = (Vector3) stream.ReceiveNext();
+				float TrailAlpha = (float) stream.ReceiveNext();
 				HoverEmissions[0] = (float) stream.ReceiveNext();
 				HoverEmissions[1] = (float) stream.ReceiveNext();
 				HoverEmissions[2] = (float) stream.ReceiveNext();
 				HoverEmissions[3] = (float) stream.ReceiveNext();
-				Propulsion = (float) stream.ReceiveNext();
-				EnginesOn = (bool)stream.ReceiveNext();
-				BoosterOn = (bool)stream.ReceiveNext();
-				Progress= (float) stream.ReceiveNext();
-				Pitch = (float) stream.ReceiveNext();
-				Volume = (float) stream.ReceiveNext();
-				BoosterVol = (float) stream.ReceiveNext();
-				ShieldAlpha = (float) stream.ReceiveNext();
-				SelectedTexture = (int) stream.ReceiveNext();
-				SelectedWeapon = (int) stream.ReceiveNext();
+				float Propulsion = (float) stream.ReceiveNext();
+				bool EnginesOn = (bool)stream.ReceiveNext();
+				bool BoosterOn = (bool)stream.ReceiveNext();
+				float Progress = (float) stream.ReceiveNext();
+				float Pitch = (float) stream.ReceiveNext();
+				float Volume = (float) stream.ReceiveNext();
+				float BoosterVol = (float) stream.ReceiveNext();
+				float ShieldAlpha = (float) stream.ReceiveNext();
+				int SelectedTexture = (int) stream.ReceiveNext();
+				int SelectedWeapon = (int) stream.ReceiveNext();
 				bool Invunerable = (bool) stream.ReceiveNext();
-				DeathAnimOn = (bool) stream.ReceiveNext();
+				bool DeathAnimOn = (bool) stream.ReceiveNext();
 				
 				this.Progress = Progress;
 				this.Pitch = Pitch;
@@ -287,12 +263,12 @@ public class NetworkVehicle : MonoBehaviour
 	        // Predictive Add-On
 			rigidbody.useGravity = false;
 	        //prepare prediction
-			float delta =  (float) (Time.fixedTime - lastTimestamp + Time.fixedDeltaTime*2);
+			float delta =  Time.fixedTime - lastTimestamp + Time.fixedDeltaTime*2;
 			// Once the snapshot is older than the limit, the craft is left where it is.
 			if (delta < m_ExtrapolationLimit) {
-				// Angular velocity is in radians per second, and 57.29578 converts it to degrees
+				// Angular velocity is in radians per second, and Rad2Deg converts it to degrees
 				// for AngleAxis.
-				float angle = delta * state.angularVelocity.magnitude * 57.29578f;
+				float angle = delta * state.angularVelocity.magnitude * Mathf.Rad2Deg;
 				Quaternion rotDelta = Quaternion.AngleAxis(angle , state.angularVelocity); 
 				
 				//predict the position
@@ -316,8 +292,7 @@ public class NetworkVehicle : MonoBehaviour
 	[RPC]
 	private void GotHit(int Damage, PhotonPlayer sender)
 	{
-		bool killedIt = false;
-		killedIt = vc.GotHit(Damage);
+		bool killedIt = vc.GotHit(Damage);
 		if (killedIt && sender!= pv.owner) {
 			foreach (GameObject go in GameObject.FindGameObjectsWithTag("Player")) {
 				if (((PhotonView) go.GetComponent("PhotonView")).owner == sender) {

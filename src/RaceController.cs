@@ -28,10 +28,10 @@ public class RaceController : MonoBehaviour {
 		Slots[7] = GameObject.Find("StartPosition8");
 		
 		GameObject go = GameObject.Find("Track");
-		Spline sline = (Spline) go.GetComponent("Spline");
-		posOnDist = sline.posOnDist;
-		forwOnDist = sline.forwOnDist;
-		upOnDist = sline.upOnDist;
+		Spline spline = (Spline) go.GetComponent("Spline");
+		posOnDist = spline.posOnDist;
+		forwOnDist = spline.forwOnDist;
+		upOnDist = spline.upOnDist;
 		
 		// Physics.gravity is global, so this gravity applies to every rigidbody in the scene.
 		Physics.gravity = gravity;
@@ -47,8 +47,7 @@ public class RaceController : MonoBehaviour {
 		// gravity.
 		if (Slots[number] == null) Awake();
 		
-		Transform t = Slots[number].transform;
-		return t;
+		return Slots[number].transform;
 	}
 	
 	/// <summary>

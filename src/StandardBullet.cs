@@ -36,10 +36,10 @@ public class StandardBullet : Projectile
 			float travel = difVec.magnitude ;
 			// Moves on while the hit point is farther than one physics step of travel; once it is
 			// within a step, the bullet counts as arrived.
-			if (travel > ((float)speed*direction*Time.deltaTime).magnitude) {
+			if (travel > (speed*direction*Time.deltaTime).magnitude) {
 				lr.SetPosition(0,actPos) ;
 				lr.SetPosition(1,actPos+direction*20) ;
-				actPos += ((float)speed*direction*Time.deltaTime) ;
+				actPos += (speed*direction*Time.deltaTime) ;
 			}
 			else {
 				// The hit flag makes the destroy and damage happen once, even if FixedUpdate runs
@@ -47,7 +47,7 @@ public class StandardBullet : Projectile
 				if (!hit) {
 					hit = true ;
 					lr.enabled = false;					
-					PhotonView photonView = base.gameObject.GetComponent("PhotonView") as PhotonView ;
+					PhotonView photonView = gameObject.GetComponent("PhotonView") as PhotonView ;
 					if ((PhotonNetwork.connectionStateDetailed == PeerState.Joined) && photonView.isMine) {
 						PhotonNetwork.Destroy(mySelf) ;
 					}
@@ -66,7 +66,7 @@ public class StandardBullet : Projectile
 			if (!hit) {
 				lr.SetPosition(0,actPos) ;
 				lr.SetPosition(1,actPos+direction*30) ;
-				actPos += ((float)speed*direction*Time.deltaTime) ;
+				actPos += (speed*direction*Time.deltaTime) ;
 			}
 		}
 	}

@@ -573,7 +573,7 @@ public class VehicleController : MonoBehaviour {
 			NetworkVehicle PlayerNR=(NetworkVehicle)player.GetComponent("NetworkVehicle");
 			Vector2 posTemp=new Vector2((PlayerNR.transform.position.x-LO.transform.position.x)/Mathf.Abs(LM.transform.position.x-LO.transform.position.x),(PlayerNR.transform.position.z-LO.transform.position.z)/Mathf.Abs(LM.transform.position.z-LO.transform.position.z));
 			
-			if ((GameObject)player!=Vehicle) {
+			if (player!=Vehicle) {
 					tempList.Add(posTemp);
 				PlayerCounter++;
 				
@@ -707,7 +707,7 @@ public class VehicleController : MonoBehaviour {
                 //Radial force when speeding
 				Vehicle.rigidbody.AddForce(localSpeed.x*Vector3.Cross(Vehicle.transform.rigidbody.velocity.normalized,Vehicle.transform.up)*RadialForce*KMH);
                 // forze added first to force
-                eaheight = getForce((float)(actSetLeft+actSetRight) / 2, (float)(distFrontLeft + distFrontRight + distRearLeft + distRearRight) / 4, ref eOldHeight, ref eSumHeight, KPHeight[HoverLevel], KDHeight[HoverLevel], KIHeight[HoverLevel]);
+                eaheight = getForce((actSetLeft+actSetRight) / 2, (float)(distFrontLeft + distFrontRight + distRearLeft + distRearRight) / 4, ref eOldHeight, ref eSumHeight, KPHeight[HoverLevel], KDHeight[HoverLevel], KIHeight[HoverLevel]);
 
                 Vehicle.rigidbody.AddForce(Vehicle.rigidbody.transform.up * eaheight);
 
@@ -891,8 +891,8 @@ public class VehicleController : MonoBehaviour {
 			
 			if (EngineSound!=null)
 			{
-				EngineSound.pitch = (float)(1f+(KMH/2000f));
-				EngineSound.volume = (float)(0.75f+(Mathf.Abs(Propulsion)/(10*(MaxProp))));
+				EngineSound.pitch = 1f+(KMH/2000f);
+				EngineSound.volume = 0.75f+(Mathf.Abs(Propulsion)/(10*(MaxProp)));
 				NR.Pitch = EngineSound.pitch;
 				NR.Volume = EngineSound.volume;
 			}
@@ -928,7 +928,7 @@ public class VehicleController : MonoBehaviour {
 					}
 				} else {
 					if (RC.getMaxDist()<LapProgress) {
-						LapProgress=(int)RC.getMaxDist();
+						LapProgress=RC.getMaxDist();
 						RCForw=RC.getForwByDist(LapProgress);
 						RCPos=RC.getPosByDist(LapProgress);
 					}
