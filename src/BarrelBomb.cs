@@ -14,12 +14,12 @@ public class BarrelBomb : Equipment {
 		
         // The last Player-tagged object whose NetworkVehicle has myVehicle set becomes the owner
         // and spawn point.
-        foreach(GameObject N in GameObject.FindGameObjectsWithTag("Player"))
+        foreach(GameObject player in GameObject.FindGameObjectsWithTag("Player"))
 			{
-				if((N.GetComponent("NetworkVehicle") as NetworkVehicle).myVehicle)
+				if((player.GetComponent("NetworkVehicle") as NetworkVehicle).myVehicle)
 				{
-					myVehicle = N;
-					SecondaryWeaponSlot = N.transform.FindChild("SecondaryWeaponSlot");
+					myVehicle = player;
+					SecondaryWeaponSlot = player.transform.FindChild("SecondaryWeaponSlot");
 				}
 			}
 			
@@ -38,9 +38,9 @@ public class BarrelBomb : Equipment {
 		
 		if(PhotonNetwork.connectionStateDetailed == PeerState.Joined)
 		{
-			GameObject Missile = PhotonNetwork.Instantiate("BarrelBomb", SecondaryWeaponSlot.transform.position,SecondaryWeaponSlot.rotation,1);
+			GameObject bomb = PhotonNetwork.Instantiate("BarrelBomb", SecondaryWeaponSlot.transform.position,SecondaryWeaponSlot.rotation,1);
 			// The bomb inherits the vehicle's velocity, so it leaves moving with the vehicle.
-			Missile.rigidbody.velocity = myVehicle.rigidbody.velocity;
+			bomb.rigidbody.velocity = myVehicle.rigidbody.velocity;
 		}
 		
 		// The drop sound plays even when not joined and no bomb is spawned.

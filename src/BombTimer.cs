@@ -29,16 +29,16 @@ public class BombTimer : MonoBehaviour {
 	void Update () {
 		if(Time.fixedTime >= this.TimeToExplosion && PhotonNetwork.connectionStateDetailed == PeerState.Joined &&myPV.isMine)
 		{
-            foreach (GameObject NetV in GameObject.FindGameObjectsWithTag("Player"))
+            foreach (GameObject player in GameObject.FindGameObjectsWithTag("Player"))
             {
-				NetworkVehicle TempNetworkVehicle = NetV.GetComponent("NetworkVehicle") as NetworkVehicle;
-				PhotonView tempPV = NetV.GetComponent("PhotonView") as PhotonView;
-				float distance = (transform.position - TempNetworkVehicle.transform.position).magnitude;
+				NetworkVehicle networkVehicle = player.GetComponent("NetworkVehicle") as NetworkVehicle;
+				PhotonView targetPV = player.GetComponent("PhotonView") as PhotonView;
+				float distance = (transform.position - networkVehicle.transform.position).magnitude;
 				if(distance <= Range)
 				{	
 					// Damage falls linearly with distance: Damage 100, Range 10, distance 4 gives
 					// 60; at exactly Range it is 0.
-					tempPV.RPC("GotHit",tempPV.owner,(int)(Damage*(1 - (distance/Range))),myPV.owner);
+					targetPV.RPC("GotHit",targetPV.owner,(int)(Damage*(1 - (distance/Range))),myPV.owner);
 				}
 			}
            	PhotonNetwork.Instantiate("BarrelExplosion",mySelf.transform.position,mySelf.transform.rotation,1);

@@ -3,7 +3,7 @@ using UnityEngine;
 public class CameraController : MonoBehaviour {
 
 	public Transform target;
-	GameObject T;
+	GameObject lookHelper;
 	
 	public float KP;
 	public float KD;
@@ -34,7 +34,7 @@ public class CameraController : MonoBehaviour {
 		cameraTarget = new Vector3(0, 4, 0);
 		KP = 0.5f;
 		RotSpeed = 1;
-		T = new GameObject();
+		lookHelper = new GameObject();
 	}
 	
 	void FixedUpdate () {
@@ -45,11 +45,11 @@ public class CameraController : MonoBehaviour {
 				actCamBase = target.position + target.rotation*cameraBase;
 				actCamTarget = target.position + target.rotation*cameraTarget;
 				
-				T.transform.position = actCamBase;
-				T.transform.LookAt(actCamTarget, target.up);
+				lookHelper.transform.position = actCamBase;
+				lookHelper.transform.LookAt(actCamTarget, target.up);
 	
 				transform.position = Vector3.Lerp(transform.position , actCamBase, Time.fixedDeltaTime * 3);
-				transform.rotation = Quaternion.Slerp(transform.rotation, T.transform.rotation, Time.fixedDeltaTime * 3);
+				transform.rotation = Quaternion.Slerp(transform.rotation, lookHelper.transform.rotation, Time.fixedDeltaTime * 3);
 				
 				// Abbruchkritierien
 				// Lerping ends only when both the last camera position and the stored target point

@@ -294,16 +294,16 @@ public class IngameGUI : MonoBehaviour
         //minimap
         GUILayout.BeginArea(new Rect(1100, 588, 150, 150));
             GUILayout.Box(minimap);
-            bool f = true;
+            bool first = true;
             Vector2 oldPos = new Vector2();
             // The first entry of playerPositions is taken as the local player; positions are
             // normalised 0..1 and y is flipped because GUI y grows downward.
             foreach (var pos in myVC.playerPositions)
             {
-                if (f)
+                if (first)
                 {
                     oldPos = pos;
-                    f = false;
+                    first = false;
                 }
                 else
                 {

@@ -22,14 +22,14 @@ public class ScatterObjects : MonoBehaviour {
 			int idx = Random.Range(0, toScatterObjects.Count);
 			Vector3 location = new Vector3(Random.Range(-Radius, Radius), Random.Range(-Radius, Radius), Random.Range(-Radius, Radius));
 			float scale = Random.Range(Scale.x, Scale.y);
+			float yScale = Random.Range(scale - Deviation, scale + Deviation);
 			float zScale = Random.Range(scale - Deviation, scale + Deviation);
-			float xScale = Random.Range(scale - Deviation, scale + Deviation);
 			// Picks one source at random per copy and places it in a cube of side 2 * Radius
 			// around Center.
 			GameObject newO = (GameObject)Instantiate(toScatterObjects[idx], Center + location, Quaternion.Euler(Random.Range(0f, 360f), Random.Range(0f, 360f), Random.Range(0f, 360f)));
 			newO.transform.parent = gameObject.transform;
 			// Every copy is parented here so del can remove them all together.
-			newO.transform.localScale = new Vector3(scale, zScale, xScale);
+			newO.transform.localScale = new Vector3(scale, yScale, zScale);
 		}
 	}
 	public void del()

@@ -519,7 +519,7 @@ public class Spline : MonoBehaviour {
 		float y = 0;
 		float max = 0;
 		float yl = 0;
-		float weird = 0;
+		float arcLength = 0;
 		int minc=0;
 
 
@@ -530,9 +530,9 @@ public class Spline : MonoBehaviour {
 		{
 
 			y += (interpolation[i + 1] - interpolation[i]).magnitude;
-			// y and weird both hold the running arc length; y is also used for the end sample
+			// y and arcLength both hold the running arc length; y is also used for the end sample
 			// after the loop.
-			weird += (interpolation[i + 1] - interpolation[i]).magnitude;
+			arcLength += (interpolation[i + 1] - interpolation[i]).magnitude;
 			CS = CrossSections[i];
 			pos = interpolation[i];
 			Vector3 forw = (interpolation[i+1] - interpolation[i]);
@@ -568,13 +568,13 @@ public class Spline : MonoBehaviour {
 			max = allPathLength[allPathLength.Count-1];
 			// The V coordinate rises from 0 to 0.5 at half the track length and falls back toward
 			// 0, so the texture meets itself at the start line.
-			if(weird < max*0.5f)
+			if(arcLength < max*0.5f)
 			{
-				yl = weird/max;
+				yl = arcLength/max;
 			}
 			else
 			{
-				yl = (max-weird)/(max);
+				yl = (max-arcLength)/(max);
 			}
 
 
@@ -596,15 +596,15 @@ public class Spline : MonoBehaviour {
 
 				if(j > 0 )
 				{
-					Vector3 arith = verts[i*CS.Length + j] - verts[i*CS.Length + j-1];
-					arith.Normalize();
-					tang[i*CS.Length + j-1] = new Vector4(arith.x,arith.y,arith.z,1);
+					Vector3 edge = verts[i*CS.Length + j] - verts[i*CS.Length + j-1];
+					edge.Normalize();
+					tang[i*CS.Length + j-1] = new Vector4(edge.x,edge.y,edge.z,1);
 				}
 				if(j == CS.Length - 1)
 				{
-					Vector3 arith = verts[i*CS.Length + j] - verts[i*CS.Length ] ;
-					arith.Normalize();
-					tang[i*CS.Length] = new Vector4(arith.x,arith.y,arith.z,1);
+					Vector3 edge = verts[i*CS.Length + j] - verts[i*CS.Length ] ;
+					edge.Normalize();
+					tang[i*CS.Length] = new Vector4(edge.x,edge.y,edge.z,1);
 				}
 				// d/lastd/(max/lastd) reduces to d/max, the distance around the profile folded at
 				// its half-perimeter, divided by the track length.
@@ -683,15 +683,15 @@ public class Spline : MonoBehaviour {
 			
 			if(j > 0 )
 			{
-				Vector3 arith = verts[i*CS.Length + j] - verts[i*CS.Length + j-1];
-				arith.Normalize();
-				tang[i*CS.Length + j-1] = new Vector4(arith.x,arith.y,arith.z,1);
+				Vector3 edge = verts[i*CS.Length + j] - verts[i*CS.Length + j-1];
+				edge.Normalize();
+				tang[i*CS.Length + j-1] = new Vector4(edge.x,edge.y,edge.z,1);
 			}
 			if(j == CS.Length - 1)
 			{
-				Vector3 arith = verts[i*CS.Length + j] - verts[i*CS.Length ] ;
-				arith.Normalize();
-				tang[i*CS.Length] = new Vector4(arith.x,arith.y,arith.z,1);
+				Vector3 edge = verts[i*CS.Length + j] - verts[i*CS.Length ] ;
+				edge.Normalize();
+				tang[i*CS.Length] = new Vector4(edge.x,edge.y,edge.z,1);
 			}
 			uvs[i*CS.Length + j] = new Vector2(d2/lastd2/(max/lastd2), yl);
 
@@ -992,9 +992,9 @@ public class Spline : MonoBehaviour {
 		float tz = terrainData.size.z/sy;
 		float sInv = 1f/terrainData.size.y;
 		float[,]  heights = terrainData.GetHeights(0,0,sx,sy);
-		float[,] temp = new float[sx,sy];
-		float[,] h = new float[sx,sy];
-		float[,] temp2 = new float[sx,sy];
+		float[,] roadHeights = new float[sx,sy];
+		float[,] smoothed = new float[sx,sy];
+		float[,] weights = new float[sx,sy];
 		float a = 0;
 		for(int i=0;i<sx;i++)
 		{
@@ -1008,7 +1008,7 @@ public class Spline : MonoBehaviour {
 					if(Physics.Raycast(r,out hit,10000))
 					{
 						{
-							temp[i,j] = (hit.point.y+TerrainOffset)*sInv;
+							roadHeights[i,j] = (hit.point.y+TerrainOffset)*sInv;
 							for(int k=-TerrainSmoothing;k<TerrainSmoothing;k++)
 							{
 							for(int w=-TerrainSmoothing;w<TerrainSmoothing;w++)
@@ -1019,10 +1019,10 @@ public class Spline : MonoBehaviour {
 									// TerrainSmoothing, and only the strongest weight touching
 									// each sample is kept.
 									a = (float)(TerrainSmoothing*TerrainSmoothing - k*k - w*w)/(float)(TerrainSmoothing*TerrainSmoothing);
-									if(a>temp2[i+k,j+w])	
+									if(a>weights[i+k,j+w])	
 									{
-									temp[i+k,j+w] = temp[i,j];
-									temp2[i+k,j+w] = a;
+									roadHeights[i+k,j+w] = roadHeights[i,j];
+									weights[i+k,j+w] = a;
 									}
 								}
 
@@ -1037,27 +1037,27 @@ public class Spline : MonoBehaviour {
 			for(int j=0;j<sy;j++)
 			{
 				int count = 0;
-				float no = 0;
+				float sum = 0;
 				// Samples partly inside the blend zone are averaged over a 21x21 window of other
 				// partly-blended samples to smooth the steps.
-				if(temp2[i,j]>0.0f && temp2[i,j]<1.0f)
+				if(weights[i,j]>0.0f && weights[i,j]<1.0f)
 				{
 					for(int k=-10;k<=10;k++)
 					{
 					for(int w=-10;w<=10;w++)
 					{
-						if(i+k>0 && j+w>0 && i+k<terrainData.heightmapWidth && j+w<terrainData.heightmapHeight && temp2[i+k,j+w]!=1.0f && temp2[i+k,j+w]!=0.0f)
+						if(i+k>0 && j+w>0 && i+k<terrainData.heightmapWidth && j+w<terrainData.heightmapHeight && weights[i+k,j+w]!=1.0f && weights[i+k,j+w]!=0.0f)
 						{
-							no +=temp[i+k,j+w];
+							sum +=roadHeights[i+k,j+w];
 							count++;
 						}
 					}
 					}
-					h[i,j] = no/count;
+					smoothed[i,j] = sum/count;
 				}
 				else
 				{
-					h[i,j] = temp[i,j];
+					smoothed[i,j] = roadHeights[i,j];
 				}
 			}
 		}
@@ -1067,7 +1067,7 @@ public class Spline : MonoBehaviour {
 			{
 				// The fitted height is blended into the stored terrain by weight, so samples with
 				// weight 0 keep their original height.
-				heights[i,j] = h[i,j]*temp2[i,j] + heights[i,j]*(1-temp2[i,j]);
+				heights[i,j] = smoothed[i,j]*weights[i,j] + heights[i,j]*(1-weights[i,j]);
 			}
 		}
 		terrainData.SetHeights(0, 0, heights);
@@ -1089,8 +1089,8 @@ public class Spline : MonoBehaviour {
 		}
 		miniMap.SetPixels(0, 0, 1024, 1024, col);
 		miniMap.Apply();
-		GameObject Level = GameObject.Find("LevelOrigin"); 
-		GameObject Level2 = GameObject.Find("LevelMax"); 
+		GameObject levelOrigin = GameObject.Find("LevelOrigin"); 
+		GameObject levelMax = GameObject.Find("LevelMax"); 
 		// The terrain collider is turned off so the rays hit only the road collider.
 		Terra.collider.enabled = false;
 		mc.enabled = false;
@@ -1100,8 +1100,8 @@ public class Spline : MonoBehaviour {
 		int sy = 1024;
 		// The map covers the rectangle between the LevelOrigin and LevelMax objects on the x/z
 		// plane, at 1024 by 1024 pixels.
-		float tx = (Level2.transform.position.x - Level.transform.position.x)/sx;
-		float tz = (Level2.transform.position.z - Level.transform.position.z)/sy;
+		float tx = (levelMax.transform.position.x - levelOrigin.transform.position.x)/sx;
+		float tz = (levelMax.transform.position.z - levelOrigin.transform.position.z)/sy;
 
 		for(int i=0;i<sx;i++)
 		{
@@ -1109,7 +1109,7 @@ public class Spline : MonoBehaviour {
 			{
 				// Rays start 1000 above LevelOrigin and reach 10000 down; any collider hit marks a
 				// half-transparent white pixel.
-				Vector3 vec = new Vector3(Level.transform.position.x+i*tx,Level.transform.position.y+1000,Level.transform.position.z + j*tz);
+				Vector3 vec = new Vector3(levelOrigin.transform.position.x+i*tx,levelOrigin.transform.position.y+1000,levelOrigin.transform.position.z + j*tz);
 				Ray r = new Ray(vec,-Vector3.up);
 				Color col2 =  new Color(1f,1f,1f,0.5f);
 				

@@ -15,8 +15,8 @@ public class TangentPoint : MonoBehaviour {
 			
 			// The matching spline point is found by name, so a marker named "t5" edits "p5"; every
 			// "t" in the name is replaced.
-			string index = name.Replace("t","p") ;
-			GameObject sp = GameObject.Find(index) ;			
+			string pointName = name.Replace("t","p") ;
+			GameObject sp = GameObject.Find(pointName) ;			
 			SplinePoint SP = sp.GetComponent("SplinePoint") as SplinePoint ;			
 			// The tangent is stored relative to the spline point, not in world space.
 			SP.tangent = transform.position - sp.transform.position ;

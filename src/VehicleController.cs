@@ -384,11 +384,11 @@ public class VehicleController : MonoBehaviour {
 		// KI aim point lies ahead of the current progress by a speed-dependent amount, pushed
 		// toward the centre line by the track offset; the result is clamped to the -1 to 1
 		// steering range.
-		Vector3 temp=RC.getPosByDist((int)(LapProgress+50+KMH/4))+RC.getForwByDist((int)(LapProgress+50+KMH/8))*KMH*4+NR.rigidbody.transform.forward*KMH/10*Vector3.Angle(NR.rigidbody.velocity,RC.getForwByDist(LapProgress+100))-TrackOffVect*20;
+		Vector3 aimPoint=RC.getPosByDist((int)(LapProgress+50+KMH/4))+RC.getForwByDist((int)(LapProgress+50+KMH/8))*KMH*4+NR.rigidbody.transform.forward*KMH/10*Vector3.Angle(NR.rigidbody.velocity,RC.getForwByDist(LapProgress+100))-TrackOffVect*20;
 		Debug.DrawLine(NR.rigidbody.transform.position,NR.rigidbody.transform.position+RC.getForwByDist(LapProgress+100)*100,Color.red);
 		Debug.DrawLine(NR.rigidbody.transform.position,NR.rigidbody.transform.position+NR.rigidbody.velocity,Color.green);
-		Debug.DrawLine(NR.rigidbody.transform.position,temp);
-		KIHor=rightPlane.GetDistanceToPoint(temp)/(20+KMH/50);
+		Debug.DrawLine(NR.rigidbody.transform.position,aimPoint);
+		KIHor=rightPlane.GetDistanceToPoint(aimPoint)/(20+KMH/50);
 		KIHor=Mathf.Sign(KIHor)*Mathf.Min(Mathf.Abs(KIHor),1);
 
 	}
@@ -560,18 +560,18 @@ public class VehicleController : MonoBehaviour {
 			
 			List<Vector2> tempList=new List<Vector2>();
 			
-			GameObject LO=GameObject.Find("LevelOrigin");
-			GameObject LM=GameObject.Find("LevelMax");
+			GameObject levelOrigin=GameObject.Find("LevelOrigin");
+			GameObject levelMax=GameObject.Find("LevelMax");
 			
 			// Mini-map coordinates are normalised to 0 to 1 between the LevelOrigin and LevelMax
 			// objects on x and z.
-			Vector2 pos=new Vector2((Vehicle.transform.position.x-LO.transform.position.x)/Mathf.Abs(LM.transform.position.x-LO.transform.position.x),(Vehicle.transform.position.z-LO.transform.position.z)/Mathf.Abs(LM.transform.position.z-LO.transform.position.z));
+			Vector2 pos=new Vector2((Vehicle.transform.position.x-levelOrigin.transform.position.x)/Mathf.Abs(levelMax.transform.position.x-levelOrigin.transform.position.x),(Vehicle.transform.position.z-levelOrigin.transform.position.z)/Mathf.Abs(levelMax.transform.position.z-levelOrigin.transform.position.z));
             tempList.Add(pos); //Mappointer to self
 			
 			foreach (GameObject player in GameObject.FindGameObjectsWithTag("Player")) {
 
 			NetworkVehicle PlayerNR=(NetworkVehicle)player.GetComponent("NetworkVehicle");
-			Vector2 posTemp=new Vector2((PlayerNR.transform.position.x-LO.transform.position.x)/Mathf.Abs(LM.transform.position.x-LO.transform.position.x),(PlayerNR.transform.position.z-LO.transform.position.z)/Mathf.Abs(LM.transform.position.z-LO.transform.position.z));
+			Vector2 posTemp=new Vector2((PlayerNR.transform.position.x-levelOrigin.transform.position.x)/Mathf.Abs(levelMax.transform.position.x-levelOrigin.transform.position.x),(PlayerNR.transform.position.z-levelOrigin.transform.position.z)/Mathf.Abs(levelMax.transform.position.z-levelOrigin.transform.position.z));
 			
 			if (player!=Vehicle) {
 					tempList.Add(posTemp);
@@ -631,7 +631,7 @@ public class VehicleController : MonoBehaviour {
 		if (Vehicle!=null) {
 			
 			NR.ShieldAlpha=shieldRenderer.material.GetColor("_Color").a;
-			float eakoll=0;
+			float earoll=0;
 			float eapitch=0;
 			float eaheight=0;
 		
@@ -711,10 +711,10 @@ public class VehicleController : MonoBehaviour {
 
                 Vehicle.rigidbody.AddForce(Vehicle.rigidbody.transform.up * eaheight);
 
-                eakoll = getRoll(actSetLeft, actSetRight, (float)(distFrontLeft + distRearLeft) / 2, (float)(distFrontRight + distRearRight) / 2, ref eOldRoll, ref eSumRoll, KPRoll[HoverLevel], KDRoll[HoverLevel], KIRoll[HoverLevel]);
+                earoll = getRoll(actSetLeft, actSetRight, (float)(distFrontLeft + distRearLeft) / 2, (float)(distFrontRight + distRearRight) / 2, ref eOldRoll, ref eSumRoll, KPRoll[HoverLevel], KDRoll[HoverLevel], KIRoll[HoverLevel]);
                 // Roll and pitch use the same gain index as height, so the Setpoint, drag and all
                 // K arrays need at least three entries for HoverLevel 0 to 2.
-                Vehicle.rigidbody.AddTorque(Vehicle.rigidbody.transform.forward * eakoll);
+                Vehicle.rigidbody.AddTorque(Vehicle.rigidbody.transform.forward * earoll);
                 // torque added for roll motion
                 eapitch = getPitch(setpointAct, (float)(distFrontLeft + distFrontRight) / 2, (float)(distRearLeft + distRearRight) / 2, ref eOldPitch, ref eSumPitch, KPPitch[HoverLevel], KDPitch[HoverLevel], KIPitch[HoverLevel]);
                 Vehicle.rigidbody.AddTorque(Vehicle.rigidbody.transform.right * eapitch);
@@ -722,10 +722,10 @@ public class VehicleController : MonoBehaviour {
 				contact=true;
 				lastContactTime=Time.time;
 				
-				hover.Emission[0]=(eaheight/2-eakoll-eapitch)/50;
-				hover.Emission[1]=(eaheight/2+eakoll-eapitch)/50;
-				hover.Emission[2]=(eaheight/2-eakoll+eapitch)/50;
-				hover.Emission[3]=(eaheight/2+eakoll+eapitch)/50;
+				hover.Emission[0]=(eaheight/2-earoll-eapitch)/50;
+				hover.Emission[1]=(eaheight/2+earoll-eapitch)/50;
+				hover.Emission[2]=(eaheight/2-earoll+eapitch)/50;
+				hover.Emission[3]=(eaheight/2+earoll+eapitch)/50;
 				
 			} else {
 				
@@ -735,9 +735,9 @@ public class VehicleController : MonoBehaviour {
 				eSumPitch=0;
 				
 				//Slow down in air
-				Vector3 temp=new Vector3(localSpeed.x,localSpeed.y,0);
+				Vector3 crossSpeed=new Vector3(localSpeed.x,localSpeed.y,0);
 				float slowDownFactor=Mathf.Abs(Vector3.Dot(Vehicle.transform.rigidbody.velocity.normalized,Vehicle.transform.forward));
-				Vehicle.rigidbody.AddForce(-(Vehicle.transform.localToWorldMatrix*temp)*slowDownFactor*KMH*4);
+				Vehicle.rigidbody.AddForce(-(Vehicle.transform.localToWorldMatrix*crossSpeed)*slowDownFactor*KMH*4);
                 
 				hover.Emission[0]=0;
 				hover.Emission[1]=0;
@@ -1353,18 +1353,18 @@ public class VehicleController : MonoBehaviour {
 		if (distToOtherPlayer<500) { //if something is close enough
 
 			GameObject go = new GameObject("tempPlane");
-			Vector3 normal=guns.nextFirePos.position;
-			Vector3 vector=otherPlayer.rigidbody.position;
-			go.transform.position=normal;
+			Vector3 muzzle=guns.nextFirePos.position;
+			Vector3 targetPos=otherPlayer.rigidbody.position;
+			go.transform.position=muzzle;
 			// The up vector is the cross of line of sight and target velocity, so the target's
 			// motion lies in the object's local x/z plane and one rotation about local up covers
 			// the lead.
-			go.transform.LookAt(vector,Vector3.Cross(vector-normal,otherPlayer.rigidbody.velocity));
+			go.transform.LookAt(targetPos,Vector3.Cross(targetPos-muzzle,otherPlayer.rigidbody.velocity));
 			Matrix4x4 matrix = go.transform.worldToLocalMatrix;
 			
 			//Scaling a bit down to reduce aiming errors (the enemy has to "earn" aiming)
 			Vector3 localTargetVel=matrix * (otherPlayer.rigidbody.velocity*1.2f);
-			Vector3 localTargetPosition=matrix * (vector-normal);
+			Vector3 localTargetPosition=matrix * (targetPos-muzzle);
 
 //quadratic formula
 			float projectileSpeed=guns.Speed*.8f;

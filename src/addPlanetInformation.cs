@@ -61,7 +61,7 @@ public class addPlanetInformation : MonoBehaviour
 			loadLevel(selectedTrack);
 		}
 		
-		//Return to ship buttonk
+		//Return to ship button
 		if (GUI.Button(new Rect(780, 700, 300, 25), "Return to Ship"))
 		{
 			Application.LoadLevel("main_menu");
