@@ -21,8 +21,8 @@ public class Guns : MonoBehaviour
     {
         get
         {
-            Transform tmp = gameObject.transform.FindChild("GUN" + firePos.ToString("D2"));
-            return tmp.FindChild("Projectile");
+            Transform gun = gameObject.transform.FindChild("GUN" + firePos.ToString("D2"));
+            return gun.FindChild("Projectile");
         }
     }
     /// <summary>
@@ -78,8 +78,8 @@ public class Guns : MonoBehaviour
             // advances when offline.
             if (PhotonNetwork.connectionStateDetailed == PeerState.Joined)
             {
-                GameObject tmp = PhotonNetwork.Instantiate("Projectile" + (selectedWeapon + 1).ToString("D2"), firePoint.position + vel, firePoint.rotation, 1);
-                Projectile myProjectile = (Projectile)tmp.GetComponent("Projectile");
+                GameObject shot = PhotonNetwork.Instantiate("Projectile" + (selectedWeapon + 1).ToString("D2"), firePoint.position + vel, firePoint.rotation, 1);
+                Projectile myProjectile = (Projectile)shot.GetComponent("Projectile");
                 myProjectile.WeaponNumber = selectedWeapon;
                 myProjectile.damage = Damage;
                 myProjectile.speed = Speed;
