@@ -55,7 +55,9 @@ public class Spline : MonoBehaviour {
 			// calculateInterpolation from the summed point spacing.
 			lr.SetWidth(0.1f, 0.1f);
 			Spline spline = splineObject.AddComponent<Spline>();
-			spline.lr = lr; spline.mf = mf; spline.mr = mr;
+			spline.lr = lr;
+			spline.mf = mf;
+			spline.mr = mr;
 			spline.mc = splineObject.AddComponent<MeshCollider>();
 
 			// Two points are the least a segment needs; calculateInterpolation would otherwise

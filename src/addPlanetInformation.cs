@@ -18,7 +18,8 @@ public class addPlanetInformation : MonoBehaviour
 		{
 			string[] vals = str.Split(new char[] {','}, 2);
 			
-			// A line without a comma is skipped; the value keeps its own commas; a repeated key makes Add throw.
+			// A line without a comma is skipped; the value keeps its own commas; a repeated key
+			// makes Add throw.
 			if(vals.Length > 1) planetInfos.Add(vals[0], vals[1]);
 		}
 	}
